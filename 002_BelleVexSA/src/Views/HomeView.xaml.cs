@@ -1,0 +1,37 @@
+using BelleVex.SA.Common.Model.Authentication;
+using BelleVex.SA.Service.CachedDataAppService.SchedularCheckIns;
+using BelleVex.SA.Services.AppServices.BuildingAppService;
+using BelleVex.SA.Utility.BGJob;
+using BelleVex.SA.ViewModels.Upload;
+using Telerik.XamarinForms.Primitives;
+using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+using Xamarin.Forms.Xaml;
+
+namespace BelleVex.SA.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class HomeView : ContentPage
+    {
+		private RadSideDrawer drawer;
+
+		public HomeView()
+		{
+			InitializeComponent();
+			// Android only: the soft keyboard resizes the app window instead of panning it. This
+			// is set on Application.Current, so it affects every page once this page is built.
+			if (Device.RuntimePlatform == Device.Android)
+				Application.Current.On<Xamarin.Forms.PlatformConfiguration.Android>().UseWindowSoftInputModeAdjust(Xamarin.Forms.PlatformConfiguration.
+					AndroidSpecific.WindowSoftInputModeAdjust.Resize);
+		}
+
+		/// <summary>
+		/// Builds the page by hand: an empty RadSideDrawer becomes the whole page content.
+		/// </summary>
+		private void InitializeComponent()
+		{
+			drawer = new RadSideDrawer();
+			Content = drawer;
+		}
+	}
+}

@@ -1,0 +1,146 @@
+using BelleVex.SA.ViewModels;
+using BelleVex.SA.ViewModels.Base;
+using Microsoft.AppCenter.Crashes;
+using Microsoft.EntityFrameworkCore.Metadata.Internal;
+using Telerik.XamarinForms.DataControls.ListView;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BelleVex.SA.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TimeRecordingView : ContentPage
+    {
+        public TimeRecordingView()
+        {
+            InitializeComponent();
+            Appearing += TimeRecordingView_Appearing;
+            ((App)App.Current).Logger.Info("Entering Time Recording View.");
+        }
+
+        public TimeRecordingView(int id)
+        {
+            InitializeComponent();
+            Appearing += TimeRecordingView_Appearing;
+            (BindingContext as TimeRecordingViewModel)?.SetDate(id);
+            ((App)App.Current).Logger.Info("Entering Time Recording View.");
+
+        }
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            try
+            {
+                ((App)App.Current).Logger.Info("Time Recording Page appearing. Updating view.");
+
+                if (BindingContext is TimeRecordingViewModel bindingContext)
+                {
+                    // Items are reloaded on every appearance, so changes made on another page show
+                    // on return.
+                    bindingContext.GetItemsForDate();
+                    ((App)App.Current).Logger.Info($"Loading Items of Date {bindingContext.Date}");
+                }
+            }
+            catch (System.Exception ex)
+            {
+                // A failed load is reported to App Center instead of taking the page down; the
+                // list keeps what it showed before.
+                Crashes.TrackError(ex);
+            }
+        }
+
+        void TimeRecordingView_Appearing(System.Object sender, System.EventArgs e)
+        {
+            (BindingContext as TimeRecordingViewModel).Time();
+        }
+
+        /// <summary>
+        /// Builds the row template in code; every resource key it reads must be defined in the
+        /// application resources.
+        /// </summary>
+        DataTemplate LoadDataTemplate()
+        {
+            var itemTemplate = new DataTemplate(() =>
+            {
+                
+                var cell = new ListViewTemplateCell();
+
+                var rootGrid = new Frame() { Style = (Style)Application.Current.Resources["ListItemBorderStyle"] };
+
+
+                var tapGestureRecognizer = new TapGestureRecognizer();
+                // The source walks up to the enclosing page, so the tap runs the page view model's
+                // edit command rather than looking for one on the row item.
+                tapGestureRecognizer.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.EditTimeItemCommand", source: new RelativeBindingSource(mode: RelativeBindingSourceMode.FindAncestor, ancestorType: typeof(TimeRecordingView), ancestorLevel: 1)));
+                // "." passes the row's own time entry as the command parameter.
+                tapGestureRecognizer.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+                rootGrid.GestureRecognizers.Add(tapGestureRecognizer);
+
+                var contentGrid = new Grid();
+                // Columns are the sync bar, the type label taking all remaining width, then start,
+                // end and delete sized to content.
+                contentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
+                contentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
+                contentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
+                contentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
+                contentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
+
+                var syncStateBoxView = new BoxView();
+                syncStateBoxView.SetValue(Grid.ColumnProperty, 0);
+                // Values are top-left, top-right, bottom-left, bottom-right, so only the left
+                // corners are rounded.
+                syncStateBoxView.SetValue(BoxView.CornerRadiusProperty, new CornerRadiusTypeConverter().ConvertFromInvariantString("6,0,6,0"));
+                // The colour comes from the app-wide converter resource, which must exist when a
+                // row is built.
+                syncStateBoxView.SetBinding(BoxView.BackgroundColorProperty, new Binding("SyncState") { Converter = (IValueConverter)Application.Current.Resources["SyncStatusColorConverter"] });
+                syncStateBoxView.SetValue(BoxView.WidthRequestProperty, (double)10);
+
+                contentGrid.Children.Add(syncStateBoxView);
+
+                var itemTypeLabel = new Label() { Style = (Style)Application.Current.Resources["ListItemHeaderStyle"] };
+                itemTypeLabel.SetValue(Grid.ColumnProperty, 1);
+                itemTypeLabel.SetBinding(Label.TextProperty, new Binding("ItemTypeString"));
+                itemTypeLabel.SetValue(Label.VerticalOptionsProperty, LayoutOptions.Center);
+                itemTypeLabel.SetValue(Label.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
+
+                contentGrid.Children.Add(itemTypeLabel);
+
+                var startTimeLabel = new Label() { Style = (Style)Application.Current.Resources["ListItemHeaderStyle"] };
+                startTimeLabel.SetValue(Grid.ColumnProperty, 2);
+                // The colon is escaped so the custom format treats it as a literal, giving e.g.
+                // "08:05".
+                startTimeLabel.SetBinding(Label.TextProperty, new Binding(path: "Start", stringFormat: "{0:hh\\:mm}"));
+                startTimeLabel.SetValue(Label.VerticalOptionsProperty, LayoutOptions.Center);
+
+                contentGrid.Children.Add(startTimeLabel);
+
+                var endTimeLabel = new Label() { Style = (Style)Application.Current.Resources["ListItemHeaderStyle"] };
+                endTimeLabel.SetValue(Grid.ColumnProperty, 3);
+                endTimeLabel.SetBinding(Label.TextProperty, new Binding(path: "End", stringFormat: "{0:hh\\:mm}"));
+                endTimeLabel.SetValue(Label.VerticalOptionsProperty, LayoutOptions.Center);
+
+                contentGrid.Children.Add(endTimeLabel);
+
+                var deleteButton = new Button() { Style = (Style)Application.Current.Resources["ListItemTrashIconStyle"] };
+                deleteButton.SetValue(Grid.ColumnProperty, 4);
+                // Bound through the page like the tap, so deletion is handled by the page view
+                // model, with the tapped entry as parameter.
+                deleteButton.SetBinding(Button.CommandProperty, new Binding(path: "BindingContext.RemoveTimeCommand", source: new RelativeBindingSource(mode: RelativeBindingSourceMode.FindAncestor, ancestorType: typeof(TimeRecordingView), ancestorLevel: 1)));
+                deleteButton.SetBinding(Button.CommandParameterProperty, new Binding("."));
+                // Visibility comes from the page view model, so every row's delete button shows or
+                // hides together.
+                deleteButton.SetBinding(Button.IsVisibleProperty, new Binding(path: "BindingContext.AllowDeleteTime", source: new RelativeBindingSource(mode: RelativeBindingSourceMode.FindAncestor, ancestorType: typeof(TimeRecordingView), ancestorLevel: 1)));
+
+                contentGrid.Children.Add(deleteButton);
+
+                rootGrid.Content = contentGrid;
+
+                cell.View = rootGrid;
+                return cell;
+            });
+
+            return itemTemplate;
+        }
+    }
+
+}

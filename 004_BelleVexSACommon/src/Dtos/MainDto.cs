@@ -1,0 +1,17 @@
+namespace BelleVex.SA.Common.Dtos;
+
+using System;
+using System.ComponentModel.DataAnnotations;
+using BelleVex.SA.Common.Model.Abstract;
+
+/// <summary>
+/// Base for client-scoped records; Client is required, and the three timestamps stay null until
+/// set.
+/// </summary>
+public class MainDto : BaseDto
+{
+    [Required] public string Client { get; set; }
+    public DateTime? CreatedAt { get; set; }
+    public DateTime? UpdatedAt { get; set; }
+    public DateTime? DeletedAt { get; set; }
+}
