@@ -2,7 +2,6 @@ namespace BelleVex.SA.Common.Dtos;
 
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
-using BelleVex.SA.Common.Model.Abstract;
 
 /// <summary>
 /// Client settings and texts; each ResourceDto list holds one entry per language, so a list can

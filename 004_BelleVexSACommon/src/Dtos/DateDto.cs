@@ -1,7 +1,6 @@
 namespace BelleVex.SA.Common.Dtos;
 
 using System;
-using BelleVex.SA.Common.Model.Abstract;
 
 /// <summary>
 /// One lesson date of a ticket; TicketId links it back to its TicketDto.

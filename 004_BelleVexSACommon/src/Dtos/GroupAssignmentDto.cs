@@ -1,7 +1,6 @@
 namespace BelleVex.SA.Common.Dtos;
 
 using System;
-using BelleVex.SA.Common.Model.Abstract;
 
 /// <summary>
 /// An instructor assigned to a lesson group on one date.

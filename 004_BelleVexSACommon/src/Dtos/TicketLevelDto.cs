@@ -2,7 +2,6 @@ namespace BelleVex.SA.Common.Dtos;
 
 using System;
 using System.ComponentModel.DataAnnotations;
-using BelleVex.SA.Common.Model.Abstract;
 
 /// <summary>
 /// One level on a ticket, with its rating and completion.

@@ -2,7 +2,6 @@ namespace BelleVex.SA.Common.Dtos;
 
 using System;
 using System.ComponentModel.DataAnnotations;
-using BelleVex.SA.Common.Model.Abstract;
 
 /// <summary>
 /// User account data, plus consent flags and when each was given.

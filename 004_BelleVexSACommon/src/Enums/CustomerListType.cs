@@ -11,5 +11,9 @@ namespace BelleVex.SA.Common.Enums
         None = 0,
         Partner = 1,
         Emergency = 2,
+
+        PartnerCustomer = Partner,
+        EmergencyCustomer = Emergency,
+        All = Partner | Emergency,
     }
 }

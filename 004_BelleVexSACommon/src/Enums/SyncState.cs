@@ -9,4 +9,8 @@ public enum SyncState
     RemotelyCreated = 1,
     RemotelyDeleted = 2,
     RemotelyChanged = 3,
+
+    NewEntity = RemotelyCreated,
+    Deleted = RemotelyDeleted,
+    Changed = RemotelyChanged,
 }

@@ -11,4 +11,6 @@ public enum UserRequestStatus : byte
     Open,
     Rejected,
     Accepted,
+
+    InProgress = Open,
 }

@@ -15,5 +15,13 @@ namespace BelleVex.SA.Common.Enums
         CustomerData = 8,
         SkiRaceAdd = 16,
         SkiRaceRemove = 32,
+
+        ChangeTicketData = TicketData,
+        ChangeCustomerData = CustomerData,
+        AddSkiRaceBookingRequest = SkiRaceAdd,
+        RemoveSkiRaceBookingRequest = SkiRaceRemove,
+        Abuchung = SkiRaceAdd,
+        WListe = SkiRaceRemove,
+        All = Absence | TicketExtension | TicketData | CustomerData | SkiRaceAdd | SkiRaceRemove,
     }
 }

@@ -1,5 +1,4 @@
 using AutoMapper;
-using Privaria.Mapping;
 using BelleVex.SA.Common.Dtos;
 using BelleVex.SA.Common.Entities;
 

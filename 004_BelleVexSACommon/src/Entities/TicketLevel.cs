@@ -1,0 +1,63 @@
+using System;
+
+namespace BelleVex.SA.Common.Entities
+{
+    /// <summary>
+    /// A level of a ticket that the instructor rates; State and CompletionDate tell when it was done.
+    /// </summary>
+    public class TicketLevel : BaseEntity
+    {
+        public string Name { set; get; }
+
+        public string Description { set; get; }
+
+        public DateTime? CompletionDate { set; get; }
+
+        public Double? Rating { set; get; }
+
+        public string Type { set; get; }
+
+        public string Language { set; get; }
+
+        public string LanguageId { set; get; }
+
+        public string Category { set; get; }
+
+        public string LevelCode { set; get; }
+
+        public string LevelInfo { set; get; }
+
+        public string State { set; get; }
+
+        public string TicketId { set; get; }
+
+        public string LevelId { set; get; }
+
+        public Double? Sorting { set; get; }
+
+        public string OriginalTicketLevelId { set; get; }
+
+        public override void UpdateEntity(BaseEntity other)
+        {
+            base.UpdateEntity(other);
+            if (other is TicketLevel ticketLevel)
+            {
+                Name = ticketLevel.Name;
+                Description = ticketLevel.Description;
+                CompletionDate = ticketLevel.CompletionDate;
+                Rating = ticketLevel.Rating;
+                Type = ticketLevel.Type;
+                Language = ticketLevel.Language;
+                LanguageId = ticketLevel.LanguageId;
+                Category = ticketLevel.Category;
+                LevelCode = ticketLevel.LevelCode;
+                LevelInfo = ticketLevel.LevelInfo;
+                State = ticketLevel.State;
+                TicketId = ticketLevel.TicketId;
+                LevelId = ticketLevel.LevelId;
+                Sorting = ticketLevel.Sorting;
+                OriginalTicketLevelId = ticketLevel.OriginalTicketLevelId;
+            }
+        }
+    }
+}
