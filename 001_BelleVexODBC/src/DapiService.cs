@@ -61,12 +61,13 @@ public class DapiService
     {
         int retVal = 0;
         string url = string.Concat("https://", _host, "/fmi/data/vLatest/databases/", _database, "/layouts/", Mapper.GetTableLayoutName(typeof(T)), "/records/");
+        // The record is looked up before a slot is taken, as GetEntity takes a slot of its own.
+        (T entity, string recordId) = await GetEntity<T>(pk);
         try
         {
             // The slot is taken inside the try, so the finally always releases it; up to ten
             // requests run at once and the eleventh waits.
             await _semaphore.WaitAsync();
-            (T entity, string recordId) = await GetEntity<T>(pk);
             if (!string.IsNullOrEmpty(recordId))
             {
                 url += recordId;
@@ -303,7 +304,7 @@ public class DapiService
                             else
                             {
                                 //yikes - we really shouldn't be creating new records when we are updating!!
-                                _logger?.LogError("DAPI should update record but instead created new record! Used record id " + recordId + " / returned record id " + (responseContent?.ResponseInfo?.RecordId ?? "unknown"));
+                                _logger?.LogError("DAPI should update record but instead created new record! Used record id " + recordId + " / returned record id " + responseContent.ResponseInfo.Data[0].RecordId);
                             }
                         }
                     }

@@ -61,7 +61,7 @@ namespace BelleVex.ODBC
             return query;
         }
 
-        public string ComposeInsertQuery<T>(List<T> entities, List<string> propertiesToInclude = null)
+        public string ComposeInsertQuery<T>(List<T> entities, List<string> propertiesToInclude = null, List<object> containerParameters = null)
         {
             var query = new StringBuilder();
 
@@ -80,7 +80,7 @@ namespace BelleVex.ODBC
 
                     foreach (var property in properties)
                     {
-                        line.Add(GetQueryValue<T>(entity, property));
+                        line.Add(GetQueryValue<T>(entity, property, containerParameters));
                     }
 
                     values.Add("("+string.Join(",", line)+")");
@@ -92,7 +92,7 @@ namespace BelleVex.ODBC
             return query.ToString();
         }
 
-        public string ComposeUpdateSingleQuery<T>(T entity, object pk, List<string> propertiesToInclude = null)
+        public string ComposeUpdateSingleQuery<T>(T entity, object pk, List<string> propertiesToInclude = null, List<object> containerParameters = null)
         {
             var query = new StringBuilder();
 
@@ -108,7 +108,7 @@ namespace BelleVex.ODBC
 
                 foreach (var property in properties)
                 {
-                    values.Add("\"" + GetFMFieldName(type, property.Name) + "\"=" + GetQueryValue(entity, property));
+                    values.Add("\"" + GetFMFieldName(type, property.Name) + "\"=" + GetQueryValue(entity, property, containerParameters));
                 }
 
                 query.Append(string.Join(",", values));
@@ -483,7 +483,7 @@ namespace BelleVex.ODBC
             return returnValue;
         }
 
-        private string GetQueryValue<T>(T entity, PropertyInfo property)
+        private string GetQueryValue<T>(T entity, PropertyInfo property, List<object> containerParameters)
         {
             var returnValue = "''";
 
@@ -492,7 +492,7 @@ namespace BelleVex.ODBC
             var attr = property.GetCustomAttribute<FMFieldAttribute>();
             if (attr != null)
             {
-                returnValue = GetFMFieldValue(attr.FieldType, value);
+                returnValue = GetFMFieldValue(attr.FieldType, value, containerParameters);
             }
 
             return returnValue;
@@ -513,7 +513,7 @@ namespace BelleVex.ODBC
             return returnValue;
         }
 
-        private string GetFMFieldValue(FMFieldType fieldType, object value)
+        private string GetFMFieldValue(FMFieldType fieldType, object value, List<object> containerParameters = null)
         {
             var returnValue = "''";
 
@@ -521,6 +521,11 @@ namespace BelleVex.ODBC
             {
                 case FMFieldType.Container:
                     returnValue = GetContainerValue(value?.ToString(), out string contents);
+                    // The contents are base64 text; their bytes are bound to PutAs's parameter.
+                    if (returnValue.StartsWith("PutAs(?"))
+                    {
+                        containerParameters?.Add(Convert.FromBase64String(contents));
+                    }
                     break;
                 case FMFieldType.Date:
                     if (value is DateTime)
@@ -564,7 +569,7 @@ namespace BelleVex.ODBC
             switch (fieldType)
             {
                 case FMFieldType.Container:
-                    returnValue = GetTextValue(value?.ToString(), false);
+                    returnValue = GetTextValue(value?.ToString(), true);
                     break;
                 case FMFieldType.Date:
                     if (value is DateTime)

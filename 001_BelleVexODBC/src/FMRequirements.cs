@@ -46,13 +46,13 @@ namespace BelleVex.ODBC
                         {
                             // A field matches only when both the table name and field name equal
                             // the requirement exactly; the metadata rows must contain TableName
-                            // and FieldName columns or First throws.
-                            FMRecord record = result.Records.FirstOrDefault(x => (x.AsDataValues.First(z => z.Key.Name == "TableName").Value?.Equals(tableRequirement.TableName) ?? false) && (x.AsDataValues.First(y => y.Key.Name == "FieldName").Value?.Equals(requiredField.Key) ?? false));
+                            // and FieldName columns (SQL names, so in any case) or First throws.
+                            FMRecord record = result.Records.FirstOrDefault(x => (x.AsDataValues.First(z => z.Key.Name.Equals("TableName", StringComparison.OrdinalIgnoreCase)).Value?.Equals(tableRequirement.TableName) ?? false) && (x.AsDataValues.First(y => y.Key.Name.Equals("FieldName", StringComparison.OrdinalIgnoreCase)).Value?.Equals(requiredField.Key) ?? false));
                             if (record != null)
                             {
                                 // A non-text or null FieldType is reported as an unknown type
                                 // instead of being compared.
-                                string fieldType = record.AsDataValues.First(x => x.Key.Name == "FieldType").Value as String;
+                                string fieldType = record.AsDataValues.First(x => x.Key.Name.Equals("FieldType", StringComparison.OrdinalIgnoreCase)).Value as String;
                                 if (fieldType != null)
                                 {
                                     if (FMField.GetType(fieldType) != requiredField.Value)

@@ -81,13 +81,15 @@ namespace BelleVex.ODBC
                 using (command = conn.CreateCommand())
                 {
                     command.CommandText = query;
-                    reader = await command.ExecuteReaderAsync();
+                    // KeyInfo makes the schema carry the base table of each column.
+                    reader = await command.ExecuteReaderAsync(CommandBehavior.KeyInfo);
                     // Values are copied by index up to this count, which assumes the schema has
                     // one row per result column.
                     int resultCount = reader.FieldCount;
 
                     DataTable fieldTableSchema = reader.GetSchemaTable();
-                    retVal = new FMTable(fieldTableSchema.TableName);
+                    // Named after the table the first column comes from.
+                    retVal = new FMTable(fieldTableSchema.Rows.Count > 0 ? fieldTableSchema.Rows[0]["BaseTableName"].ToString() : String.Empty);
                     foreach (DataRow fieldRow in fieldTableSchema.Rows)
                     {
                         fields.Add(FMField.Create(fieldRow));
@@ -286,7 +288,8 @@ namespace BelleVex.ODBC
         public async Task<int> UpdateEntity<T>(T entity, Object pk, List<String> propertiesToInclude, String? customQuery = null)
         {
             int retVal = 0;
-            String query = customQuery ?? Mapper.ComposeUpdateSingleQuery<T>(entity, pk, propertiesToInclude);
+            List<Object> containerParameters = new List<Object>();
+            String query = customQuery ?? Mapper.ComposeUpdateSingleQuery<T>(entity, pk, propertiesToInclude, containerParameters);
             try
             {
                 await _semaphore.WaitAsync();
@@ -294,6 +297,7 @@ namespace BelleVex.ODBC
                 using (OdbcCommand command = conn.CreateCommand())
                 {
                     command.CommandText = query;
+                    containerParameters.ForEach(x => command.Parameters.Add(new OdbcParameter { Value = x }));
                     retVal = await command.ExecuteNonQueryAsync();
                 }
             }
@@ -322,7 +326,8 @@ namespace BelleVex.ODBC
         public async Task<int> InsertEntities<T>(List<T> entities, List<String>? propertiesToInclude = null, String? customQuery = null)
         {
             int retVal = 0;
-            String query = customQuery ?? Mapper.ComposeInsertQuery<T>(entities, propertiesToInclude);
+            List<Object> containerParameters = new List<Object>();
+            String query = customQuery ?? Mapper.ComposeInsertQuery<T>(entities, propertiesToInclude, containerParameters);
             try
             {
                 await _semaphore.WaitAsync();
@@ -335,6 +340,7 @@ namespace BelleVex.ODBC
                     {
                         command.CommandText = query;
                         command.Transaction = transaction;
+                        containerParameters.ForEach(x => command.Parameters.Add(new OdbcParameter { Value = x }));
                         retVal = await command.ExecuteNonQueryAsync();
                     }
                     transaction.Commit();
