@@ -1,5 +1,3 @@
-using BelleVex.SA.Contracts.Repositories;
-using BelleVex.SA.Services.AppInfo;
 using BelleVex.SA.Services.Logging;
 using BelleVex.SA.Services.Navigation;
 using BelleVex.SA.Services.Settings;
@@ -8,7 +6,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms;
 using BelleVex.SA.ViewModels.Base;
-using BelleVex.SA.Services.GPS;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.AppCenter;

@@ -4,6 +4,10 @@ namespace BelleVex.SA.Migrations
 {
     public partial class Initial : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+        }
+
         /// <summary>
         /// Runs when the database is reverted past this migration; every table is removed with all
         /// its rows, so nothing stored survives.

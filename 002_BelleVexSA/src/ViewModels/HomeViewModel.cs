@@ -3,7 +3,6 @@ namespace BelleVex.SA.ViewModels
     using BelleVex.SA.Common.Dtos;
     using BelleVex.SA.Common.Entities;
     using BelleVex.SA.Common.Enums;
-    using BelleVex.SA.Common.Helpers;
     using BelleVex.SA.Exceptions;
     using BelleVex.SA.Localization;
     using System;
@@ -17,7 +16,6 @@ namespace BelleVex.SA.ViewModels
     using BelleVex.SA.Helpers;
     using BelleVex.SA.Models;
     using BelleVex.SA.Services;
-    using BelleVex.SA.Services.Dependency;
     using BelleVex.SA.Services.Logging;
     using BelleVex.SA.Services.Request;
     using BelleVex.SA.Services.Store;

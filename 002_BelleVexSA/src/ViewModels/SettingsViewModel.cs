@@ -1,5 +1,3 @@
-using BelleVex.SA.Common.Helpers;
-using BelleVex.SA.Common.Interfaces;
 using BelleVex.SA.Exceptions;
 using BelleVex.SA.Localization;
 using BelleVex.SA.Services.Logging;

@@ -1,5 +1,4 @@
 using BelleVex.SA.Common.Entities;
-using BelleVex.SA.Common.Interfaces;
 using BelleVex.SA.Services.Settings;
 using BelleVex.SA.Services.Store;
 using BelleVex.SA.ViewModels.Base;

@@ -1,7 +1,5 @@
 using FFImageLoading.Forms;
 using BelleVex.SA.Common.Entities;
-using BelleVex.SA.Common.Helpers;
-using BelleVex.SA.Common.Interfaces;
 using BelleVex.SA.Localization;
 using BelleVex.SA.Services.Store;
 using BelleVex.SA.ViewModels.Base;

@@ -1,5 +1,4 @@
 using BelleVex.SA.Common.Entities;
-using BelleVex.SA.Constants;
 using BelleVex.SA.Exceptions;
 using BelleVex.SA.Helpers;
 using BelleVex.SA.Localization;

@@ -1,5 +1,4 @@
 using BelleVex.SA.Common.Entities;
-using BelleVex.SA.Constants;
 using BelleVex.SA.Localization;
 using BelleVex.SA.Services.Logging;
 using BelleVex.SA.Services.Settings;

@@ -12,7 +12,6 @@ namespace BelleVex.SA.ViewModels
     using BelleVex.SA.Services.Settings;
     using BelleVex.SA.Services.Store;
     using BelleVex.SA.Services.Sync;
-    using BelleVex.SA.Services.Sync.SAToolWebservice;
     using BelleVex.SA.ViewModels.Base;
     using Xamarin.Forms;
 

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using BelleVex.SA.Common.Entities;
 using BelleVex.SA.Common.Enums;
-using BelleVex.SA.Common.Extensions;
 using BelleVex.SA.Localization;
 using BelleVex.SA.Services.Logging;
 using BelleVex.SA.Services.Settings;

@@ -1,4 +1,3 @@
-using BelleVex.SA.Common.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;

@@ -6,13 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace BelleVex.SA.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomeView : ContentPage
     {
-        public HomeView()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Builds one row per menu entry, and its bindings resolve against that entry's IconSource,

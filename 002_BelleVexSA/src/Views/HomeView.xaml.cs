@@ -1,8 +1,3 @@
-using BelleVex.SA.Common.Model.Authentication;
-using BelleVex.SA.Service.CachedDataAppService.SchedularCheckIns;
-using BelleVex.SA.Services.AppServices.BuildingAppService;
-using BelleVex.SA.Utility.BGJob;
-using BelleVex.SA.ViewModels.Upload;
 using Telerik.XamarinForms.Primitives;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;

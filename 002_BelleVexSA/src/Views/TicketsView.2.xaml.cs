@@ -4,7 +4,6 @@ using BelleVex.SA.Controls;
 using BelleVex.SA.Converters;
 using BelleVex.SA.Localization;
 using BelleVex.SA.Resources;
-using BelleVex.SA.Utility;
 using BelleVex.SA.ViewModels;
 using BelleVex.SA.ViewModels.Base;
 using Telerik.XamarinForms.Common;

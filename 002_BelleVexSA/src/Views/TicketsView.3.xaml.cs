@@ -3,13 +3,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BelleVex.SA.Views {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TicketsView : ContentPage {
-
-        public TicketsView() {
-
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Builds each list entry: a colour header bar, ticket number and customer name, start and

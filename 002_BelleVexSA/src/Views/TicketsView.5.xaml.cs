@@ -5,13 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace BelleVex.SA.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class TicketsView : ContentPage
 	{
-		public TicketsView ()
-		{
-			InitializeComponent ();
-		}
 
 		private ListViewTemplateCell LoadTicketTemplate ()
 		{

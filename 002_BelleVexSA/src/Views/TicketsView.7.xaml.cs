@@ -7,8 +7,14 @@ namespace BelleVex.SA.Views
 {
     public partial class TicketsView : ContentPage
     {
-        private sealed partial class bc
+        /// <summary>
+        /// Loads the row of a private ticket; parentValues are the elements around the list.
+        /// </summary>
+        private sealed class PrivateTicketTemplate
         {
+            internal object[] parentValues;
+            internal TicketsView root;
+
             internal object LoadDataTemplate()
             {
                 var frame = new Frame
@@ -130,6 +136,28 @@ namespace BelleVex.SA.Views
                 }
                 return null;
             }
+        }
+
+        /// <summary>
+        /// Loads the row of a group ticket, built by CreateTicketTemplate.
+        /// </summary>
+        private sealed class GroupTicketTemplate
+        {
+            internal object[] parentValues;
+            internal TicketsView root;
+
+            internal object LoadDataTemplate() => root.CreateTicketTemplate().CreateContent();
+        }
+
+        /// <summary>
+        /// Loads the row of a group assignment, built by LoadTicketTemplate.
+        /// </summary>
+        private sealed class GroupAssignmentTemplate
+        {
+            internal object[] parentValues;
+            internal TicketsView root;
+
+            internal object LoadDataTemplate() => root.LoadTicketTemplate();
         }
     }
 }

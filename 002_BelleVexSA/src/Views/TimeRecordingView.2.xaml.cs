@@ -8,7 +8,7 @@ namespace BelleVex.SA.Views {
         /// Builds one list row as a Frame around a seven-column Grid; each child must be given its
         /// column before it is added, because all columns share row 0.
         /// </summary>
-        internal object LoadDataTemplate()
+        internal object LoadDefaultTicketTemplate()
         {
             var timeRecordingViewItem = new ListViewTemplateCell();
             var frame = new Frame();

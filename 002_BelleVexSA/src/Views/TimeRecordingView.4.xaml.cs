@@ -7,7 +7,7 @@ namespace BelleVex.SA.Views
 {
 	public partial class TimeRecordingView : ContentPage
 	{
-		private object LoadDataTemplate()
+		private object LoadNotesTicketTemplate()
 		{
 			// Row cells bind to the list item, so page-level commands and the IsDisabled flag are
 			// reached through this page reference and its BindingContext.

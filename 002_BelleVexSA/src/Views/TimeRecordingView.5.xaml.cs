@@ -6,26 +6,6 @@ namespace BelleVex.SA.Views
     public partial class TimeRecordingView
     {
         /// <summary>
-        /// Looks up a resource on this view first, then application-wide; returns null when neither
-        /// has the key, so the casts at the call sites yield a null style or converter rather than
-        /// throwing.
-        /// </summary>
-        private object GetResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-            {
-                return value;
-            }
-
-            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-            {
-                return value;
-            }
-
-            return null;
-        }
-
-        /// <summary>
         /// Builds in code the row cell for the ticket list: a bordered frame holding a five-column
         /// grid of sync marker, type icon, edit button, ticket number and validity period.
         /// </summary>

@@ -8,57 +8,13 @@ using Xamarin.Forms.Xaml;
 
 namespace BelleVex.SA.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TimeRecordingView : ContentPage
     {
-        public TimeRecordingView()
-        {
-            InitializeComponent();
-            Appearing += TimeRecordingView_Appearing;
-            ((App)App.Current).Logger.Info("Entering Time Recording View.");
-        }
-
-        public TimeRecordingView(int id)
-        {
-            InitializeComponent();
-            Appearing += TimeRecordingView_Appearing;
-            (BindingContext as TimeRecordingViewModel)?.SetDate(id);
-            ((App)App.Current).Logger.Info("Entering Time Recording View.");
-
-        }
-        protected override void OnAppearing()
-        {
-            base.OnAppearing();
-            try
-            {
-                ((App)App.Current).Logger.Info("Time Recording Page appearing. Updating view.");
-
-                if (BindingContext is TimeRecordingViewModel bindingContext)
-                {
-                    // Items are reloaded on every appearance, so changes made on another page show
-                    // on return.
-                    bindingContext.GetItemsForDate();
-                    ((App)App.Current).Logger.Info($"Loading Items of Date {bindingContext.Date}");
-                }
-            }
-            catch (System.Exception ex)
-            {
-                // A failed load is reported to App Center instead of taking the page down; the
-                // list keeps what it showed before.
-                Crashes.TrackError(ex);
-            }
-        }
-
-        void TimeRecordingView_Appearing(System.Object sender, System.EventArgs e)
-        {
-            (BindingContext as TimeRecordingViewModel).Time();
-        }
-
         /// <summary>
         /// Builds the row template in code; every resource key it reads must be defined in the
         /// application resources.
         /// </summary>
-        DataTemplate LoadDataTemplate()
+        DataTemplate LoadTimeItemTemplate()
         {
             var itemTemplate = new DataTemplate(() =>
             {

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using BelleVex.SA.Common.Entities;
-using BelleVex.SA.Common.Utilities;
 using Microsoft.EntityFrameworkCore;
 using Xamarin.Essentials;
 

@@ -1,6 +1,4 @@
 using BelleVex.SA.Common.Entities;
-using BelleVex.SA.Common.Models.Configuration;
-using BelleVex.SA.Services.Connectivity;
 using BelleVex.SA.Services.Settings;
 using Microsoft.Extensions.Options;
 
