@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using AutoMapper;
 using BelleVex.SA.Common.Dtos;
@@ -35,16 +36,34 @@ namespace BelleVex.Tests
         }
 
         [Fact]
-        public void TicketFlagsTravelAsNumbersAndBack()
+        public void AppConfigurationMapsATicketWithItsDatesAndLevels()
         {
-            var mapper = CreateMapper();
-            var dto = new TicketDto { Id = "T1", IsPrivate = true, IsGroup = false };
+            var mapper = new BelleVex.SA.Configuration.AutoMapperConfiguration().Configure();
+            var dto = new TicketDto
+            {
+                Id = "T1",
+                IsPrivate = true,
+                CustomerName = "Anna Berg",
+                MeetingTime1 = new TimeSpan(9, 30, 0),
+                Dates = new List<DateDto> { new DateDto { Id = "D1", TicketId = "T1", Start = new DateTime(2026, 12, 14, 10, 0, 0), End = new DateTime(2026, 12, 14, 12, 0, 0) } },
+                Levels = new List<TicketLevelDto>
+                {
+                    new TicketLevelDto { Id = "L2", Name = "Parallel turns", Language = "DE", Type = "Stars", Rating = 3, Sorting = 2, Category = "Technique" },
+                    new TicketLevelDto { Id = "L1", Name = "Snow plough", Language = "de", Type = "Smiley", Rating = 1, Sorting = 1, Category = "Technique" },
+                    new TicketLevelDto { Id = "L3", Name = "Snow plough", Language = "EN", Type = "Smiley", Sorting = 1 },
+                },
+            };
 
-            var entity = mapper.Map<Ticket>(dto);
+            var ticket = mapper.Map<Ticket>(dto);
 
-            Assert.Equal(1, entity.IsPrivate);
-            Assert.Equal(0, entity.IsGroup);
-            Assert.True(mapper.Map<TicketDto>(entity).IsPrivate);
+            Assert.Equal((1d, 0d), (ticket.IsPrivate.Value, ticket.IsGroup.Value));
+            Assert.Equal(new DateTime(2026, 12, 14, 10, 0, 0), ticket.Dates.Single().Start);
+            Assert.Equal("09:30", ticket.MeetingTime);
+            Assert.Equal(new[] { "L1", "L2" }, ticket.GermanLevels.Select(x => x.UUID));
+            Assert.Equal(new[] { true, false }, ticket.GermanLevels.Select(x => x.StartCategory));
+            Assert.True(ticket.GermanLevels[1].IsStarRating && ticket.GermanLevels[0].IsSmileyRating);
+            Assert.Equal(3, ticket.GermanLevels[1].StrictRating);
+            Assert.True(mapper.Map<TicketDto>(ticket).IsPrivate);
         }
     }
 }

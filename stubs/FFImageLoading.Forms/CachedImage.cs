@@ -6,12 +6,30 @@ namespace FFImageLoading.Forms
 {
     public class CachedImage : Image
     {
-        [TypeConverter(typeof(ImageSourceConverter))]
-        public ImageSource ErrorPlaceholder { get; set; }
+        public static readonly BindableProperty ErrorPlaceholderProperty = BindableProperty.Create(nameof(ErrorPlaceholder), typeof(ImageSource), typeof(CachedImage));
+
+        public static readonly BindableProperty LoadingPlaceholderProperty = BindableProperty.Create(nameof(LoadingPlaceholder), typeof(ImageSource), typeof(CachedImage));
+
+        public static readonly BindableProperty DownsampleToViewSizeProperty = BindableProperty.Create(nameof(DownsampleToViewSize), typeof(bool), typeof(CachedImage), false);
 
         [TypeConverter(typeof(ImageSourceConverter))]
-        public ImageSource LoadingPlaceholder { get; set; }
+        public ImageSource ErrorPlaceholder
+        {
+            get => (ImageSource)this.GetValue(ErrorPlaceholderProperty);
+            set => this.SetValue(ErrorPlaceholderProperty, value);
+        }
 
-        public bool DownsampleToViewSize { get; set; }
+        [TypeConverter(typeof(ImageSourceConverter))]
+        public ImageSource LoadingPlaceholder
+        {
+            get => (ImageSource)this.GetValue(LoadingPlaceholderProperty);
+            set => this.SetValue(LoadingPlaceholderProperty, value);
+        }
+
+        public bool DownsampleToViewSize
+        {
+            get => (bool)this.GetValue(DownsampleToViewSizeProperty);
+            set => this.SetValue(DownsampleToViewSizeProperty, value);
+        }
     }
 }

@@ -34,3 +34,28 @@ namespace Xamarin.Forms.Maps
         public string Address { get; set; }
     }
 }
+
+namespace Xamarin.Forms.Maps
+{
+    /// <summary>
+    /// A map that shows no map: it holds whether it shows the user and the pins it would show.
+    /// </summary>
+    public class Map : View
+    {
+        public static readonly BindableProperty IsShowingUserProperty = BindableProperty.Create(nameof(IsShowingUser), typeof(bool), typeof(Map), false);
+
+        public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(System.Collections.IEnumerable), typeof(Map));
+
+        public bool IsShowingUser
+        {
+            get => (bool)this.GetValue(IsShowingUserProperty);
+            set => this.SetValue(IsShowingUserProperty, value);
+        }
+
+        public System.Collections.IEnumerable ItemsSource
+        {
+            get => (System.Collections.IEnumerable)this.GetValue(ItemsSourceProperty);
+            set => this.SetValue(ItemsSourceProperty, value);
+        }
+    }
+}

@@ -304,23 +304,23 @@ namespace BelleVex.SA.ViewModels
                 {
                     if (hideGroupTicketsInCalendar)
                     {
-                        tickets = await _ticketRepository.GetItemsByConditionAsync(x => !x.IsPrivate && x.IsGroup == false && x.DeletedAt == null);
+                        tickets = await _ticketRepository.GetItemsByConditionAsync(x => !(x.IsPrivate > 0) && !(x.IsGroup > 0) && x.DeletedAt == null);
                     }
                     else
                     {
                         // The IsGroup condition admits both values, so this query returns every
                         // non-private, non-deleted ticket, the same set as the other branch below.
-                        tickets = await _ticketRepository.GetItemsByConditionAsync(x =>  !x.IsPrivate && (x.DeletedAt == null && (x.IsGroup == false || x.IsGroup == true)));
+                        tickets = await _ticketRepository.GetItemsByConditionAsync(x =>  !(x.IsPrivate > 0) && (x.DeletedAt == null && (!(x.IsGroup > 0) || x.IsGroup > 0)));
                     }
                     
                 }
                 else
                 {
-                    tickets = await _ticketRepository.GetItemsByConditionAsync(x => !x.IsPrivate && x.DeletedAt == null);
+                    tickets = await _ticketRepository.GetItemsByConditionAsync(x => !(x.IsPrivate > 0) && x.DeletedAt == null);
                     groupAssignments = await _groupAssignmentRepository.GetItemsAsync();
                 }
                 
-                dispositions = await _dispositionRepository.GetItemsByConditionAsync(x => x.IsRoughDispo == false && x.DeletedAt == null);
+                dispositions = await _dispositionRepository.GetItemsByConditionAsync(x => !(x.IsRoughDispo > 0) && x.DeletedAt == null);
 
                 if (tickets?.Count > 0)
                 {

@@ -253,7 +253,7 @@ namespace BelleVex.SA.ViewModels
                 new MenuItem() { Title = AppResources.mni_TeamNotifications, IconSource = "\uF4B6", Type = Enums.Menu.TeamNotifications, Enabled = true },
                 new MenuItem() { Title = AppResources.mni_ExternalDocuments, IconSource = "\uF15C", Type = Enums.Menu.ExternalDocuments, Enabled = true },
             };
-            if (this.SettingsService.GetUserConfiguration(UserConfigurationKey.CustomUrl, out var _))
+            if (this.SettingsService.GetUserConfiguration(UserConfigurationKey.CustomUrl, out string _))
             {
                 this.Categories.Add(new MenuItem() { Title = AppResources.mni_Custom, IconSource = "\uF12E", Type = Enums.Menu.Custom, Enabled = true });
             }

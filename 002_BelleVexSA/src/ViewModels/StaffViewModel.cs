@@ -178,7 +178,7 @@ namespace BelleVex.SA.ViewModels
             // The "all" entry is always first; configured types are appended after it in their
             // stored order.
             AvailableStaffTypes = new ObservableCollection<string> { _staffTypeAll };
-            if (_settingsService.GetUserConfiguration(UserConfigurationKey.AllowedStaffTypes, out var availableStaffTypes))
+            if (_settingsService.GetUserConfiguration(UserConfigurationKey.AllowedStaffTypes, out string availableStaffTypes))
             {
                 _limitedStaffTypes = true;
                 // Allowed types are stored as one '|'-separated string, e.g. "A|B" gives the

@@ -177,7 +177,7 @@ namespace BelleVex.SA.ViewModels
 
             // The setting is applied only when the configuration holds the key; otherwise the
             // field keeps its default of false.
-            if (_settingsService.GetAppConfiguration(AppConfigurationKey.ShowGroupTicketsInsteadOfGroups, out var result))
+            if (_settingsService.GetAppConfiguration(AppConfigurationKey.ShowGroupTicketsInsteadOfGroups, out bool result))
             {
                 ShowGroupTicketsInsteadOfGroups = result;
             }

@@ -16,7 +16,7 @@ namespace BelleVex.SA.Views
 			// Android only: the soft keyboard resizes the app window instead of panning it. This
 			// is set on Application.Current, so it affects every page once this page is built.
 			if (Device.RuntimePlatform == Device.Android)
-				Application.Current.On<Xamarin.Forms.PlatformConfiguration.Android>().UseWindowSoftInputModeAdjust(Xamarin.Forms.PlatformConfiguration.
+				Xamarin.Forms.Application.Current.On<Xamarin.Forms.PlatformConfiguration.Android>().UseWindowSoftInputModeAdjust(Xamarin.Forms.PlatformConfiguration.
 					AndroidSpecific.WindowSoftInputModeAdjust.Resize);
 		}
 

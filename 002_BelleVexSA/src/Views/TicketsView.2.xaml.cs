@@ -18,6 +18,11 @@ namespace BelleVex.SA.Views
 {
     public partial class TicketsView : ContentPage
     {
+        private TicketsView TicketsPage;
+        private RadListView radListViewTickets;
+        private RadListView radListViewTimes;
+        private RadListView radListViewGroupTickets;
+
         /// <summary>
         /// Builds the page in code: app bar, a date row with previous/next buttons, then own
         /// tickets above either group assignments or group tickets, which share row 4.
@@ -49,7 +54,7 @@ namespace BelleVex.SA.Views
             var appBar = new AppBar();
             appBar.SetBinding(AppBar.IsProcessingProperty, new Binding("IsBusy"));
             appBar.LeftButtonText = (string)FindResource("BackButtonIcon");
-            appBar.SetValue(AppBar.TitleProperty, AppResources.title_Tickets);
+            appBar.SetValue(AppBar.TitleProperty, Localization.AppResources.title_Tickets);
             appBar.SetBinding(AppBar.LeftButtonCommandProperty, new Binding("AppBarLeftButtonCommand"));
             appBar.SetValue(AppBar.IsMiddleButtonVisibleProperty, false);
             mainGrid.Children.Add(appBar);
@@ -119,7 +124,7 @@ namespace BelleVex.SA.Views
 
             var privateTicketsLabel = new Label
             {
-                Text = AppResources.tab_TicketsPrivate,
+                Text = Localization.AppResources.tab_TicketsPrivate,
                 Style = (Style)FindResource("DetailItemTextLargeStyle")
             };
             Grid.SetRow(privateTicketsLabel, 0);
@@ -172,7 +177,7 @@ namespace BelleVex.SA.Views
 
             var groupTicketsLabel = new Label
             {
-                Text = AppResources.tab_TicketsGroup,
+                Text = Localization.AppResources.tab_TicketsGroup,
                 Style = (Style)FindResource("DetailItemTextLargeStyle")
             };
             Grid.SetRow(groupTicketsLabel, 3);

@@ -24,6 +24,11 @@ namespace BelleVex.SA.Views
             try
             {
                 InitializeComponent();
+                Resources["DefaultTicketTemplate"] = new DataTemplate(LoadDefaultTicketTemplate);
+                Resources["NotesTicketTemplate"] = new DataTemplate(LoadNotesTicketTemplate);
+                Resources["ValidityTicketTemplate"] = new DataTemplate(LoadViewCellDataTemplate);
+                radListViewTickets.ItemTemplate = (DataTemplate)Resources["DefaultTicketTemplate"];
+                radListViewTimes.ItemTemplate = LoadTimeItemTemplate();
 
                 On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
 

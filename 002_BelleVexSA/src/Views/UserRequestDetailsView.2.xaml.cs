@@ -13,7 +13,7 @@ namespace BelleVex.SA.Views
 {
     public partial class UserRequestDetailsView : ContentPage
     {
-        private void BuildLayout()
+        private void InitializeComponent()
         {
             Appearing += OnPageAppearing;
             // Binding the page's IsBusy lets the view model drive the platform busy indicator.

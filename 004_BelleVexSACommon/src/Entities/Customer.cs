@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.ComponentModel.DataAnnotations.Schema;
 
 namespace BelleVex.SA.Common.Entities
 {
@@ -78,6 +80,18 @@ namespace BelleVex.SA.Common.Entities
         public string UserId { set; get; }
 
         public string Zip { set; get; }
+
+        /// <summary>
+        /// The full name, else first and last name.
+        /// </summary>
+        [NotMapped]
+        public string Name => !string.IsNullOrEmpty(FullName) ? FullName : $"{FirstName} {LastName}".Trim();
+
+        /// <summary>
+        /// Street, place and country on one line, as a geocoder takes them.
+        /// </summary>
+        [NotMapped]
+        public string AddressBlock => string.Join(", ", new[] { Address, $"{Zip} {City}".Trim(), Country }.Where(x => !string.IsNullOrWhiteSpace(x)));
 
         public override void UpdateEntity(BaseEntity other)
         {

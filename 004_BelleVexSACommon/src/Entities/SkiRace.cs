@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations.Schema;
 
 namespace BelleVex.SA.Common.Entities
 {
@@ -22,6 +23,12 @@ namespace BelleVex.SA.Common.Entities
         public string RaceId { set; get; }
 
         public string Summary { set; get; }
+
+        /// <summary>
+        /// The start day and time together.
+        /// </summary>
+        [NotMapped]
+        public DateTime? StartTimestamp => StartDate?.Date + (StartTime ?? TimeSpan.Zero);
 
         public override void UpdateEntity(BaseEntity other)
         {

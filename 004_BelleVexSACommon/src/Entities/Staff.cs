@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations.Schema;
 
 namespace BelleVex.SA.Common.Entities
 {
@@ -30,6 +31,9 @@ namespace BelleVex.SA.Common.Entities
         public string StaffType { set; get; }
 
         public string TimeRecordingMessage { set; get; }
+
+        [NotMapped]
+        public string Name => $"{FirstName} {LastName}".Trim();
 
         public override void UpdateEntity(BaseEntity other)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations.Schema;
 
 namespace BelleVex.SA.Common.Entities
 {
@@ -20,6 +21,12 @@ namespace BelleVex.SA.Common.Entities
         public string SenderId { set; get; }
 
         public string ReceiverId { set; get; }
+
+        /// <summary>
+        /// Neither read ("Gelesen") nor answered ("Antwort") yet.
+        /// </summary>
+        [NotMapped]
+        public bool Unread => Status != "Gelesen" && Status != "Antwort";
 
         public override void UpdateEntity(BaseEntity other)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations.Schema;
 
@@ -70,6 +71,35 @@ namespace BelleVex.SA.Common.Entities
 
         [NotMapped]
         public ICollection<TicketFeedback> Feedbacks { set; get; }
+
+        /// <summary>
+        /// Start and end of the ticket's dates on the day shown.
+        /// </summary>
+        [NotMapped]
+        public DateTime CurrentStart { set; get; }
+
+        [NotMapped]
+        public DateTime CurrentEnd { set; get; }
+
+        /// <summary>
+        /// The meeting times as text, e.g. "09:00 / 13:00".
+        /// </summary>
+        [NotMapped]
+        public string MeetingTime => string.Join(" / ", new[] { MeetingTime1, MeetingTime2 }.Where(x => x.HasValue).Select(x => x.Value.ToString(@"hh\:mm")));
+
+        /// <summary>
+        /// The German levels in their order; each first of its category is marked.
+        /// </summary>
+        [NotMapped]
+        public List<TicketLevel> GermanLevels
+        {
+            get
+            {
+                var levels = Levels?.Where(x => string.Equals(x.Language, "DE", StringComparison.OrdinalIgnoreCase)).OrderBy(x => x.Sorting).ToList();
+                levels?.ForEach(x => x.StartCategory = x == levels.First(y => y.Category == x.Category));
+                return levels;
+            }
+        }
 
         public override void UpdateEntity(BaseEntity other)
         {

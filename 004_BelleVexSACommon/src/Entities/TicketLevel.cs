@@ -1,4 +1,6 @@
 using System;
+using BelleVex.SA.Common.Enums;
+using System.ComponentModel.DataAnnotations.Schema;
 
 namespace BelleVex.SA.Common.Entities
 {
@@ -36,6 +38,33 @@ namespace BelleVex.SA.Common.Entities
         public Double? Sorting { set; get; }
 
         public string OriginalTicketLevelId { set; get; }
+
+        /// <summary>
+        /// The rating as the rating controls show it: stars counted, or 1 for a happy and 2 for a
+        /// sad smiley.
+        /// </summary>
+        [NotMapped]
+        public double StrictRating
+        {
+            get { return Rating ?? 0; }
+            set
+            {
+                Rating = value;
+                OnPropertyChanged(nameof(StrictRating));
+            }
+        }
+
+        [NotMapped]
+        public bool IsStarRating => Enum.TryParse(Type, true, out RatingType type) && type == RatingType.Stars;
+
+        [NotMapped]
+        public bool IsSmileyRating => Enum.TryParse(Type, true, out RatingType type) && type == RatingType.Smiley;
+
+        /// <summary>
+        /// Whether this level is the first of its category in the list it is shown in.
+        /// </summary>
+        [NotMapped]
+        public bool StartCategory { set; get; }
 
         public override void UpdateEntity(BaseEntity other)
         {

@@ -61,6 +61,12 @@ namespace Telerik.XamarinForms.DataControls
             set => this.SetValue(SortDescriptorsProperty, value);
         }
 
+        public void EndRefresh(bool shouldAnimate)
+        {
+            this.IsPullToRefreshActive = false;
+            this.EndRefresh();
+        }
+
         public ListViewItemStyle ItemStyle { get; set; }
 
         public ListViewLayoutBase LayoutDefinition { get; set; }

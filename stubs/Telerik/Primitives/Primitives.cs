@@ -120,4 +120,40 @@ namespace Telerik.XamarinForms.Primitives
     public class RadSideDrawer : ContentView
     {
     }
+
+    /// <summary>
+    /// Tabs shown one below the other, each its header above its content.
+    /// </summary>
+    [ContentProperty(nameof(Items))]
+    public class RadTabView : ContentView
+    {
+        private readonly StackLayout layout = new StackLayout();
+
+        public RadTabView()
+        {
+            this.Items.CollectionChanged += (s, e) =>
+            {
+                this.layout.Children.Clear();
+                foreach (var item in this.Items)
+                {
+                    this.layout.Children.Add(new Label { Text = item.HeaderText });
+                    if (item.Content != null)
+                    {
+                        this.layout.Children.Add(item.Content);
+                    }
+                }
+            };
+            this.Content = this.layout;
+        }
+
+        public System.Collections.ObjectModel.ObservableCollection<TabViewItem> Items { get; } = new System.Collections.ObjectModel.ObservableCollection<TabViewItem>();
+    }
+
+    [ContentProperty(nameof(Content))]
+    public class TabViewItem : Element
+    {
+        public string HeaderText { get; set; }
+
+        public View Content { get; set; }
+    }
 }

@@ -54,11 +54,11 @@ namespace BelleVex.SA.Services.Sync
         /// These sync a date window instead of working incrementally. The caller must state
         /// clearData on every call.
         /// </summary>
-        Task<Result> SyncTicketsAsync(DateTime startDate, DateTime endDate, bool clearData);
+        Task<Result> SyncTicketsAsync(DateTime startDate, DateTime endDate, bool clearData = false);
         Task<Ticket> GetTicketAsync(string ticketNumber);
-        Task<Result> SyncGroupAssignmentsAsync(DateTime startDate, DateTime endDate, bool clearData);
+        Task<Result> SyncGroupAssignmentsAsync(DateTime startDate, DateTime endDate, bool clearData = false);
         Task<Result> SyncUserRequestsAsync();
-        Task<Result> SyncDispositionsAsync(DateTime startDate, DateTime endDate, bool clearData);
+        Task<Result> SyncDispositionsAsync(DateTime startDate, DateTime endDate, bool clearData = false);
         Task<Result> SyncTeamNotificationsAsync();
         Task<Result> SyncSkiRacesAsync();
         Task<Result> SyncSkiRaceAttendeesAsync();

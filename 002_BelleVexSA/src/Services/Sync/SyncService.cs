@@ -310,7 +310,7 @@ namespace BelleVex.SA.Services.Sync
                 if (!IsConnected())
                 {
                     _loggingService.LogWarn("Could not sync ValueLists as there is no connection");
-                    retVal.Update(false, Localization.AppResources.err_NoConnection);
+                    retVal.Update(false, AppResources.err_NoConnection);
                     return retVal;
                 }
 
@@ -425,7 +425,7 @@ namespace BelleVex.SA.Services.Sync
                 if (!IsConnected())
                 {
                     _loggingService.LogWarn("Could not sync Customers as there is no connection");
-                    retVal.Update(false, Localization.AppResources.err_NoConnection);
+                    retVal.Update(false, AppResources.err_NoConnection);
                     return retVal;
                 }
 
@@ -530,7 +530,7 @@ namespace BelleVex.SA.Services.Sync
                 if (!IsConnected())
                 {
                     _loggingService.LogWarn("Could not sync Staff as there is no connection");
-                    retVal.Update(false, Localization.AppResources.err_NoConnection);
+                    retVal.Update(false, AppResources.err_NoConnection);
                     return retVal;
                 }
 
@@ -634,7 +634,7 @@ namespace BelleVex.SA.Services.Sync
                 if (!IsConnected())
                 {
                     _loggingService.LogWarn("Could not sync TimeRecordings as there is no connection");
-                    retVal.Update(false, Localization.AppResources.err_NoConnection);
+                    retVal.Update(false, AppResources.err_NoConnection);
                     return retVal;
                 }
 
@@ -841,7 +841,7 @@ namespace BelleVex.SA.Services.Sync
                 if (!IsConnected())
                 {
                     _loggingService.LogWarn("Could not sync TimeRecordingTickets as there is no connection");
-                    retVal.Update(false, Localization.AppResources.err_NoConnection);
+                    retVal.Update(false, AppResources.err_NoConnection);
                     return retVal;
                 }
 
@@ -1033,7 +1033,7 @@ namespace BelleVex.SA.Services.Sync
                 if (!IsConnected())
                 {
                     _loggingService.LogWarn("Could not sync TimeRecordingTimes as there is no connection");
-                    retVal.Update(false, Localization.AppResources.err_NoConnection);
+                    retVal.Update(false, AppResources.err_NoConnection);
                     return retVal;
                 }
 
@@ -1209,7 +1209,7 @@ namespace BelleVex.SA.Services.Sync
                 if (!IsConnected())
                 {
                     _loggingService.LogWarn("Could not sync ExternalDocuments as there is no connection");
-                    retVal.Update(false, Localization.AppResources.err_NoConnection);
+                    retVal.Update(false, AppResources.err_NoConnection);
                     return retVal;
                 }
 
@@ -1321,7 +1321,7 @@ namespace BelleVex.SA.Services.Sync
                 if (!IsConnected())
                 {
                     _loggingService.LogWarn("Could not sync Tickets as there is no connection");
-                    retVal.Update(false, Localization.AppResources.err_NoConnection);
+                    retVal.Update(false, AppResources.err_NoConnection);
                     return retVal;
                 }
 
@@ -1539,7 +1539,7 @@ namespace BelleVex.SA.Services.Sync
                 if (!IsConnected())
                 {
                     _loggingService.LogWarn("Could not sync GroupAssignments as there is no connection");
-                    retVal.Update(false, Localization.AppResources.err_NoConnection);
+                    retVal.Update(false, AppResources.err_NoConnection);
                     return retVal;
                 }
 
@@ -1620,7 +1620,7 @@ namespace BelleVex.SA.Services.Sync
                 if (!IsConnected())
                 {
                     _loggingService.LogWarn("Could not sync Dispositions as there is no connection");
-                    retVal.Update(false, Localization.AppResources.err_NoConnection);
+                    retVal.Update(false, AppResources.err_NoConnection);
                     return retVal;
                 }
 
@@ -1700,7 +1700,7 @@ namespace BelleVex.SA.Services.Sync
                 if (!IsConnected())
                 {
                     _loggingService.LogWarn("Could not sync UserRequests as there is no connection");
-                    retVal.Update(false, Localization.AppResources.err_NoConnection);
+                    retVal.Update(false, AppResources.err_NoConnection);
                     return retVal;
                 }
 
@@ -1870,7 +1870,7 @@ namespace BelleVex.SA.Services.Sync
                 if (!IsConnected())
                 {
                     _loggingService.LogWarn("Could not sync TeamNotifications as there is no connection");
-                    retVal.Update(false, Localization.AppResources.err_NoConnection);
+                    retVal.Update(false, AppResources.err_NoConnection);
                     return retVal;
                 }
 
@@ -2040,7 +2040,7 @@ namespace BelleVex.SA.Services.Sync
                 if (!IsConnected())
                 {
                     _loggingService.LogWarn("Could not sync SkiRaces as there is no connection");
-                    retVal.Update(false, Localization.AppResources.err_NoConnection);
+                    retVal.Update(false, AppResources.err_NoConnection);
                     return retVal;
                 }
 
@@ -2142,7 +2142,7 @@ namespace BelleVex.SA.Services.Sync
                 if (!IsConnected())
                 {
                     _loggingService.LogWarn("Could not sync SkiRaceAttendees as there is no connection");
-                    retVal.Update(false, Localization.AppResources.err_NoConnection);
+                    retVal.Update(false, AppResources.err_NoConnection);
                     return retVal;
                 }
 
@@ -2242,7 +2242,7 @@ namespace BelleVex.SA.Services.Sync
                 if (!IsConnected())
                 {
                     _loggingService.LogWarn("Could not send TicketLevel change as there is no connection");
-                    retVal.Update(false, Localization.AppResources.err_NoConnection);
+                    retVal.Update(false, AppResources.err_NoConnection);
                     return retVal;
                 }
 
