@@ -22,7 +22,7 @@ namespace BelleVex.SA.Droid
     /// Locked to portrait. Orientation and screen size changes are handled without recreating the
     /// activity.
     /// </summary>
-    [Activity(Icon = "@mipmap/icon", Theme = "@style/Theme.Main", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize, ScreenOrientation = ScreenOrientation.Portrait)]
+    [Activity(Icon = "@mipmap/icon", Theme = "@style/Theme.Main", MainLauncher = true, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize, ScreenOrientation = ScreenOrientation.Portrait)]
     public class MainActivity : Xamarin.Forms.Platform.Android.FormsAppCompatActivity
     {
         //application context for initializing sqlite and other stuff

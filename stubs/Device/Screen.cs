@@ -1,0 +1,205 @@
+// Stands in for the phone's screen and touch: writes the current page as text and finds the
+// element a command names.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Telerik.XamarinForms.Primitives;
+using Xamarin.Forms;
+
+namespace BelleVex.Device
+{
+    public static class Screen
+    {
+        /// <summary>
+        /// An element shown on the page, in order, with the text it is written as.
+        /// </summary>
+        public sealed class Item
+        {
+            public Element Element;
+            public string Text;
+            public int Depth;
+            public object Row;
+            public ListView List;
+            public Cell Cell;
+        }
+
+        private static readonly System.Reflection.PropertyInfo PlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+
+        /// <summary>
+        /// The page on top. Pages shown on this screen count as drawn by the platform, which is
+        /// what lets them show alerts.
+        /// </summary>
+        public static Page CurrentPage
+        {
+            get
+            {
+                Page page = Application.Current?.MainPage;
+                while (true)
+                {
+                    if (page != null && !(bool)PlatformEnabled.GetValue(page))
+                    {
+                        PlatformEnabled.SetValue(page, true);
+                    }
+                    if (page?.Navigation.ModalStack.Count > 0)
+                    {
+                        page = page.Navigation.ModalStack.Last();
+                    }
+                    else if (page is NavigationPage navigation && navigation.CurrentPage != null)
+                    {
+                        page = navigation.CurrentPage;
+                    }
+                    else
+                    {
+                        return page;
+                    }
+                }
+            }
+        }
+
+        public static string Render()
+        {
+            var page = CurrentPage;
+            if (page == null)
+            {
+                return "(no page)";
+            }
+            var text = new StringBuilder();
+            text.AppendLine($"== {page.GetType().Name}{(string.IsNullOrEmpty(page.Title) ? "" : ": " + page.Title)} ==");
+            foreach (var toolbarItem in page.ToolbarItems)
+            {
+                text.AppendLine($"[toolbar {toolbarItem.Text}]");
+            }
+            foreach (var item in Items(page))
+            {
+                text.Append(new string(' ', item.Depth * 2)).AppendLine(item.Text);
+            }
+            return text.ToString();
+        }
+
+        public static List<Item> Items(Page page)
+        {
+            var items = new List<Item>();
+            Walk(page, 0, items, null, null, null);
+            return items;
+        }
+
+        private static void Walk(Element element, int depth, List<Item> items, object row, ListView list, Cell cell)
+        {
+            if (element is VisualElement visual && !visual.IsVisible)
+            {
+                return;
+            }
+            string text = Describe(element);
+            if (text != null)
+            {
+                items.Add(new Item { Element = element, Text = text, Depth = depth, Row = row, List = list, Cell = cell });
+            }
+            if (element is BindableObject bindable && RadPopup.GetPopup(bindable) is RadPopup popup && popup.IsOpen && popup.Content != null)
+            {
+                items.Add(new Item { Element = element, Text = "[popup]", Depth = depth });
+                if (popup.Content.Parent == null)
+                {
+                    popup.Content.Parent = (Element)bindable;
+                }
+                Walk(popup.Content, depth + 1, items, row, list, cell);
+            }
+            if (element is ListView listView)
+            {
+                var cells = ((ITemplatedItemsView<Cell>)listView).TemplatedItems;
+                for (int i = 0; i < cells.Count; i++)
+                {
+                    var rowCell = cells[i];
+                    int before = items.Count;
+                    if (rowCell is ViewCell viewCell && viewCell.View != null)
+                    {
+                        Walk(viewCell.View, depth + 1, items, rowCell.BindingContext, listView, rowCell);
+                    }
+                    else if (rowCell is TextCell textCell)
+                    {
+                        items.Add(new Item { Element = textCell, Text = textCell.Text, Depth = depth + 1 });
+                    }
+                    if (items.Count > before)
+                    {
+                        items[before].Text = "- " + items[before].Text;
+                        items[before].Row = rowCell.BindingContext;
+                        items[before].List = listView;
+                        items[before].Cell = rowCell;
+                    }
+                }
+                return;
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+            {
+                Walk(child, depth + (text != null ? 1 : 0), items, row, list, cell);
+            }
+        }
+
+        private static string Describe(Element element)
+        {
+            switch (element)
+            {
+                case Label label:
+                    var shown = label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
+                    return string.IsNullOrWhiteSpace(shown) ? null : Glyph(shown);
+                case Button button when string.IsNullOrEmpty(button.Text):
+                    return null;
+                case Button button:
+                    return $"[button {Glyph(button.Text)}{(button.IsEnabled ? "" : " (disabled)")}]";
+                case Entry entry:
+                    return $"[entry {entry.Placeholder}] {(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}";
+                case Editor editor:
+                    return $"[editor {editor.Placeholder}] {editor.Text}";
+                case SearchBar search:
+                    return $"[search {search.Placeholder}] {search.Text}";
+                case Switch toggle:
+                    return $"[switch {(toggle.IsToggled ? "on" : "off")}]";
+                case Picker picker:
+                    return $"[picker {picker.Title}] {picker.SelectedItem}";
+                case DatePicker datePicker:
+                    return $"[date] {datePicker.Date:dd.MM.yyyy}";
+                case TimePicker timePicker:
+                    return $"[time] {timePicker.Time:hh\\:mm}";
+                case ActivityIndicator indicator:
+                    return indicator.IsRunning ? "[busy]" : null;
+                case WebView web:
+                    return $"[web {(web.Source as UrlWebViewSource)?.Url}]";
+                case Telerik.XamarinForms.PdfViewer.RadPdfViewer pdf:
+                    return null;
+                case Image image:
+                    return image.Source is UriImageSource uri ? $"[image {uri.Uri}]" : null;
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>
+        /// An icon glyph is written as the name of the resource that holds it.
+        /// </summary>
+        public static string Glyph(string text)
+        {
+            if (string.IsNullOrEmpty(text) || text.Any(c => c < '\uE000' || c > '\uF8FF'))
+            {
+                return text;
+            }
+            var name = Resources(CurrentPage?.Resources ?? new ResourceDictionary()).Concat(Resources(Application.Current.Resources)).FirstOrDefault(x => x.Value as string == text).Key;
+            return name ?? string.Concat(text.Select(c => $"\\u{(int)c:X4}"));
+        }
+
+        private static IEnumerable<KeyValuePair<string, object>> Resources(ResourceDictionary dictionary)
+        {
+            return dictionary.Concat(dictionary.MergedDictionaries.SelectMany(Resources));
+        }
+
+        /// <summary>
+        /// The element whose text is the given text; else the first whose text contains it.
+        /// </summary>
+        public static Item Find(string text, Func<Item, bool> kind)
+        {
+            var items = Items(CurrentPage).Where(kind).ToList();
+            bool Bare(Item x, Func<string, bool> test) => test(x.Text.Trim('-', ' ', '[', ']').Replace("button ", "")) || test(x.Text);
+            return items.FirstOrDefault(x => Bare(x, t => string.Equals(t, text, StringComparison.OrdinalIgnoreCase)))
+                ?? items.FirstOrDefault(x => x.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+        }
+    }
+}
