@@ -56,6 +56,79 @@ namespace BelleVex.Tests
         }
     }
 
+    /// <summary>
+    /// Starts stubs/Api on a free port.
+    /// </summary>
+    public sealed class ApiStandIn : IDisposable
+    {
+        private readonly Process process;
+
+        public string Url { get; }
+
+        public ApiStandIn()
+        {
+            string dll = Directory.GetFiles(Path.Combine(Root, "stubs", "Api", "bin"), "BelleVex.Api.dll", SearchOption.AllDirectories).OrderByDescending(File.GetLastWriteTime).First();
+            this.process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --port 0") { RedirectStandardOutput = true });
+            this.Url = Regex.Match(this.process.StandardOutput.ReadLine() ?? "", @"http://127\.0\.0\.1:\d+").Value;
+        }
+
+        public static string Root
+        {
+            get
+            {
+                string root = AppContext.BaseDirectory;
+                while (!File.Exists(Path.Combine(root, "BelleVex.sln")))
+                {
+                    root = Path.GetDirectoryName(root);
+                }
+                return root;
+            }
+        }
+
+        public void Dispose()
+        {
+            this.process.Kill();
+        }
+    }
+
+    /// <summary>
+    /// Runs stubs/Device as its own process: the commands go to its input, and what the screen
+    /// showed comes back. The app keeps its data in the given folder.
+    /// </summary>
+    public static class Phone
+    {
+        public static string NewData(string serviceUrl = null)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "bellevex-phone-" + Guid.NewGuid());
+            Directory.CreateDirectory(folder);
+            if (serviceUrl != null)
+            {
+                File.WriteAllText(Path.Combine(folder, "preferences.json"), "{\"ServiceUrl\":\"" + serviceUrl + "\"}");
+            }
+            return folder;
+        }
+
+        public static string Run(string data, bool offline, params string[] commands)
+        {
+            string device = Directory.GetFiles(Path.Combine(ApiStandIn.Root, "stubs", "Device", "bin"), "BelleVex.Device", SearchOption.AllDirectories).OrderByDescending(File.GetLastWriteTime).First();
+            var start = new ProcessStartInfo(device) { RedirectStandardInput = true, RedirectStandardOutput = true };
+            start.Environment["BELLEVEX_APPDATA"] = data;
+            if (offline)
+            {
+                start.Environment["BELLEVEX_OFFLINE"] = "1";
+            }
+            var process = Process.Start(start);
+            var output = process.StandardOutput.ReadToEndAsync();
+            foreach (string command in commands.Append("quit"))
+            {
+                process.StandardInput.WriteLine(command);
+            }
+            process.StandardInput.Close();
+            process.WaitForExit(120000);
+            return output.Result;
+        }
+    }
+
     public static class OdbcStandIn
     {
         /// <summary>

@@ -1,7 +1,7 @@
 // Stands in for the phone: does what MainActivity.OnCreate and OnStart do (the Xamarin.Forms
 // platform, the log file, the app and its start), then for the screen and touch. After each
 // command the current page is written (again whenever it changes); commands come one a line
-// from standard input: tap <text>, type <placeholder or name> <text>, back, menu, refresh,
+// from standard input: tap <text> (<text>#n: the n-th with that text), type <placeholder or name> <text>, back, menu, refresh,
 // push <title> | <body>, quit. Alerts, confirms and action sheets take the next line as answer.
 using System;
 using System.Collections.Generic;
@@ -78,6 +78,7 @@ namespace BelleVex.Device
 
         private static void OnIdle()
         {
+            Screen.Show();
             string page = Screen.Render();
             if (PlatformServices.TimersDueSoon > 0)
             {

@@ -57,6 +57,23 @@ namespace BelleVex.Device
             }
         }
 
+        private static Page _shown;
+
+        /// <summary>
+        /// As the phone's platform does, a page that comes to the top appears and the one it
+        /// covers disappears.
+        /// </summary>
+        public static void Show()
+        {
+            var page = CurrentPage;
+            if (page != _shown)
+            {
+                _shown?.GetType().GetMethod("SendDisappearing", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Invoke(_shown, null);
+                _shown = page;
+                page?.GetType().GetMethod("SendAppearing", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Invoke(page, null);
+            }
+        }
+
         public static string Render()
         {
             var page = CurrentPage;
@@ -70,8 +87,17 @@ namespace BelleVex.Device
             {
                 text.AppendLine($"[toolbar {toolbarItem.Text}]");
             }
+            // A list row is written on one line, its parts separated by " | ".
+            Cell row = null;
             foreach (var item in Items(page))
             {
+                if (item.Cell != null && item.Cell == row)
+                {
+                    text.Length -= Environment.NewLine.Length;
+                    text.Append(" | ").AppendLine(item.Text);
+                    continue;
+                }
+                row = item.Cell;
                 text.Append(new string(' ', item.Depth * 2)).AppendLine(item.Text);
             }
             return text.ToString();
@@ -122,9 +148,13 @@ namespace BelleVex.Device
                     if (items.Count > before)
                     {
                         items[before].Text = "- " + items[before].Text;
-                        items[before].Row = rowCell.BindingContext;
-                        items[before].List = listView;
-                        items[before].Cell = rowCell;
+                    }
+                    foreach (var part in items.Skip(before))
+                    {
+                        part.Row = rowCell.BindingContext;
+                        part.List = listView;
+                        part.Cell = rowCell;
+                        part.Depth = depth + 1;
                     }
                 }
                 return;
@@ -174,7 +204,7 @@ namespace BelleVex.Device
         }
 
         /// <summary>
-        /// An icon glyph is written as the name of the resource that holds it.
+        /// An icon glyph is written as the names of the resources that hold it.
         /// </summary>
         public static string Glyph(string text)
         {
@@ -182,8 +212,8 @@ namespace BelleVex.Device
             {
                 return text;
             }
-            var name = Resources(CurrentPage?.Resources ?? new ResourceDictionary()).Concat(Resources(Application.Current.Resources)).FirstOrDefault(x => x.Value as string == text).Key;
-            return name ?? string.Concat(text.Select(c => $"\\u{(int)c:X4}"));
+            var names = Resources(CurrentPage?.Resources ?? new ResourceDictionary()).Concat(Resources(Application.Current.Resources)).Where(x => x.Value as string == text).Select(x => x.Key).Distinct().ToList();
+            return names.Count > 0 ? string.Join("/", names) : string.Concat(text.Select(c => $"\\u{(int)c:X4}"));
         }
 
         private static IEnumerable<KeyValuePair<string, object>> Resources(ResourceDictionary dictionary)
@@ -196,6 +226,13 @@ namespace BelleVex.Device
         /// </summary>
         public static Item Find(string text, Func<Item, bool> kind)
         {
+            // "text#n" is the n-th element with that text.
+            int hash = text.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(text.Substring(hash + 1), out int n) && n > 1)
+            {
+                var matches = Items(CurrentPage).Where(kind).Where(x => x.Text.IndexOf(text.Substring(0, hash), StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+                return matches.Count >= n ? matches[n - 1] : null;
+            }
             var items = Items(CurrentPage).Where(kind).ToList();
             bool Bare(Item x, Func<string, bool> test) => test(x.Text.Trim('-', ' ', '[', ']').Replace("button ", "")) || test(x.Text);
             return items.FirstOrDefault(x => Bare(x, t => string.Equals(t, text, StringComparison.OrdinalIgnoreCase)))

@@ -1,9 +1,10 @@
-// Stands in for Plugin.Connectivity: the answer of a connected phone.
+// Stands in for Plugin.Connectivity: the answer of a connected phone, or of one without network
+// (flight mode) when BELLEVEX_OFFLINE is set.
 namespace Plugin.Connectivity
 {
     public class Connectivity
     {
-        public bool IsConnected { get; } = true;
+        public bool IsConnected { get; set; } = string.IsNullOrEmpty(System.Environment.GetEnvironmentVariable("BELLEVEX_OFFLINE"));
     }
 
     public static class CrossConnectivity

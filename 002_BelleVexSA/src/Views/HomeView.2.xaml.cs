@@ -25,7 +25,7 @@ namespace BelleVex.SA.Views
 
             var iconLabel = new Label
             {
-                FontFamily = (string)FindResource("IconsFont"),
+                FontFamily = (OnPlatform<string>)FindResource("IconsFont"),
                 FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)),
                 TextColor = (Color)FindResource("PRIVARIAGrayColor"),
                 VerticalOptions = LayoutOptions.Center,

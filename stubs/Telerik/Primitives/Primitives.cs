@@ -117,8 +117,54 @@ namespace Telerik.XamarinForms.Primitives
         }
     }
 
+    /// <summary>
+    /// The main content, with the drawer content shown above it while IsOpen.
+    /// </summary>
     public class RadSideDrawer : ContentView
     {
+        public static readonly BindableProperty MainContentProperty = BindableProperty.Create(nameof(MainContent), typeof(View), typeof(RadSideDrawer), null, propertyChanged: (b, o, n) => ((RadSideDrawer)b).Arrange());
+
+        public static readonly BindableProperty DrawerContentProperty = BindableProperty.Create(nameof(DrawerContent), typeof(View), typeof(RadSideDrawer), null, propertyChanged: (b, o, n) => ((RadSideDrawer)b).Arrange());
+
+        public static readonly BindableProperty IsOpenProperty = BindableProperty.Create(nameof(IsOpen), typeof(bool), typeof(RadSideDrawer), false, BindingMode.TwoWay, propertyChanged: (b, o, n) => ((RadSideDrawer)b).Arrange());
+
+        private readonly StackLayout layout = new StackLayout();
+
+        public RadSideDrawer()
+        {
+            this.Content = this.layout;
+        }
+
+        public View MainContent
+        {
+            get => (View)this.GetValue(MainContentProperty);
+            set => this.SetValue(MainContentProperty, value);
+        }
+
+        public View DrawerContent
+        {
+            get => (View)this.GetValue(DrawerContentProperty);
+            set => this.SetValue(DrawerContentProperty, value);
+        }
+
+        public bool IsOpen
+        {
+            get => (bool)this.GetValue(IsOpenProperty);
+            set => this.SetValue(IsOpenProperty, value);
+        }
+
+        private void Arrange()
+        {
+            this.layout.Children.Clear();
+            if (this.IsOpen && this.DrawerContent != null)
+            {
+                this.layout.Children.Add(this.DrawerContent);
+            }
+            if (this.MainContent != null)
+            {
+                this.layout.Children.Add(this.MainContent);
+            }
+        }
     }
 
     /// <summary>

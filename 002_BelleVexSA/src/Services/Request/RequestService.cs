@@ -116,9 +116,9 @@ namespace BelleVex.SA.Services.Request
             {
                 response = await _client.SendAsync(request, _cancellation.Token);
             }
-            catch (HttpRequestException ex)
+            catch (HttpRequestException)
             {
-                throw new ConnectionException(ex.Message);
+                throw new ConnectionException(BelleVex.SA.Localization.AppResources.glo_LoginFailed);
             }
 
             string content = await response.Content.ReadAsStringAsync();

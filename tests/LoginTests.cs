@@ -1,0 +1,78 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace BelleVex.Tests
+{
+    public class LoginTests : IClassFixture<ApiStandIn>
+    {
+        private readonly ApiStandIn api;
+
+        public LoginTests(ApiStandIn api)
+        {
+            this.api = api;
+        }
+
+        private static string After(string screen, string command) => screen.Substring(screen.IndexOf("> " + command));
+
+        [Fact]
+        public void LoginRefusesWrongPasswordsAndOtherRolesAndLetsStaffIn()
+        {
+            string screen = Phone.Run(Phone.NewData(), false,
+                "tap SettingsButtonIcon", "tap Service URL", "type entry " + this.api.Url, "tap Done", "tap BackButtonIcon",
+                "type User anna", "type Password wrong", "type Client demo", "tap Log in",
+                "type User office", "type Password desk1", "tap Log in",
+                "type User anna", "type Password snow1", "tap Log in");
+
+            Assert.Contains("Invalid client, user or password.", After(screen, "type Password wrong"));
+            Assert.Contains("[entry Password] \n", After(screen, "type Password wrong").Replace("\r", ""));
+            Assert.Contains("Invalid client, user or password.", After(screen, "type Password desk1"));
+            var home = After(screen, "type Password snow1");
+            Assert.Contains("== HomeView ==", home);
+            Assert.Contains("Anna Berg", home);
+            Assert.Contains("Welcome to the season!", home);
+        }
+
+        [Fact]
+        public void LoginWithoutBackEndFails()
+        {
+            string screen = Phone.Run(Phone.NewData("http://127.0.0.1:9"), false, "type User anna", "type Password snow1", "type Client demo", "tap Log in");
+
+            Assert.Contains("Login failed.", After(screen, "tap Log in"));
+        }
+
+        [Fact]
+        public void ResumeSignsInAgainAndOfflineOnlyTheLastUserGetsIn()
+        {
+            string data = Phone.NewData(this.api.Url);
+            Phone.Run(data, false, "type User anna", "type Password snow1", "type Client demo", "tap Log in");
+
+            string resumed = Phone.Run(data, false);
+            string offline = Phone.Run(data, true, "menu", "tap Log off", "ok", "type User anna", "type Password snow1", "tap Log in",
+                "menu", "tap Log off", "ok", "type User anna", "type Password other", "tap Log in");
+
+            Assert.Contains("== HomeView ==", resumed);
+            Assert.Contains("== HomeView ==", After(offline, "type Password snow1"));
+            Assert.Contains("Offline: only the last user can log in", After(offline, "type Password other"));
+        }
+
+        [Fact]
+        public void DashboardCountsTodayAndOpensTheScreens()
+        {
+            string data = Phone.NewData(this.api.Url);
+            string screen = Phone.Run(data, false, "type User anna", "type Password snow1", "type Client demo", "tap Log in",
+                "tap Private bookings", "back", "menu", "tap Customers", "back", "tap SyncIcon");
+
+            var home = After(screen, "tap Log in");
+            Assert.Contains("1\nPrivate bookings", home.Replace("\r", ""));
+            Assert.Contains("2\nGroup bookings", home.Replace("\r", ""));
+            Assert.Contains("1\nTeam notifications", home.Replace("\r", ""));
+            Assert.Contains("== TicketsView ==", After(screen, "tap Private bookings"));
+            Assert.Contains("Lena Huber", After(screen, "tap Private bookings"));
+            Assert.Contains("Dashboard", After(screen, "menu"));
+            Assert.Contains("| Custom", After(screen, "menu"));
+            Assert.Contains("== CustomersView ==", After(screen, "tap Customers"));
+            Assert.Contains("== HomeView ==", After(screen, "tap SyncIcon"));
+        }
+    }
+}
