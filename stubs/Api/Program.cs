@@ -1,7 +1,7 @@
 // Stand-in for the app's back end: an HTTP API on 127.0.0.1 answering what the app calls, with
 // its data in memory, seeded from seed.json ("@d" or "@dTHH:mm" there is a time d days from the
-// day the stand-in starts). Tokens are HS256 JWTs with the claims userId, client and role; all
-// data is scoped by the token's client. Arguments: --port N (0 = a free one).
+// day the stand-in starts). Tokens are HS256 JWTs with the claims userId, client and role, signed
+// with a fixed key; all data is scoped by the token's client. Arguments: --port N (0 = a free one).
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.Net;
@@ -12,7 +12,8 @@ using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 
 int port = args.Contains("--port") ? int.Parse(args[Array.IndexOf(args, "--port") + 1]) : 5080;
-var key = RandomNumberGenerator.GetBytes(32);
+// One fixed key, so tokens stay valid across restarts of the stand-in.
+var key = SHA256.HashData(Encoding.UTF8.GetBytes("bellevex back-end stand-in"));
 var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json"))).AsObject();
 Resolve(seed);
 var sets = new ConcurrentDictionary<string, List<JsonObject>>(seed.Where(x => x.Key != "users").ToDictionary(x => x.Key, x => x.Value.AsArray().Select(r => r.AsObject()).ToList()));
@@ -82,7 +83,8 @@ app.MapPost("/{set}", async (string set, HttpRequest request) => await Write(req
 {
     var record = await Body(request);
     record["Client"] = client;
-    record["CreatedAt"] = record["UpdatedAt"] = Now();
+    record["CreatedAt"] = Now();
+    record["UpdatedAt"] = Now();
     record["DeletedAt"] = null;
     if (set == "timerecordingticketitems")
         FillFromTicket(client, record);
