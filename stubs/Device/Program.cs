@@ -92,8 +92,10 @@ namespace BelleVex.Device
             _busySince = DateTime.MaxValue;
             if (page != _printed)
             {
+                // The next command waits until the page has stayed the same for a while.
                 Console.Write(page);
                 _printed = page;
+                return;
             }
             if (_waiting)
             {
@@ -172,6 +174,15 @@ namespace BelleVex.Device
                 case Switch toggle:
                     toggle.IsToggled = !toggle.IsToggled;
                     return;
+                case Picker picker:
+                    var choices = picker.Items.Count > 0 ? picker.Items.ToList() : picker.ItemsSource?.Cast<object>().Select(x => picker.ItemDisplayBinding == null ? x?.ToString() : x?.ToString()).ToList() ?? new List<string>();
+                    Ask($"[choose] {picker.Title}: {string.Join(" / ", choices)}", answer =>
+                    {
+                        int index = choices.FindIndex(x => string.Equals(x, answer, StringComparison.OrdinalIgnoreCase));
+                        if (index >= 0)
+                            picker.SelectedIndex = index;
+                    });
+                    return;
             }
             for (Element element = item.Element; element != null && element != item.List; element = element.Parent)
             {
@@ -200,7 +211,7 @@ namespace BelleVex.Device
         {
             var items = Screen.Items(Screen.CurrentPage);
             var words = rest.Split(' ');
-            for (int count = words.Length - 1; count > 0; count--)
+            for (int count = words.Length; count > 0; count--)
             {
                 string target = string.Join(" ", words.Take(count));
                 string text = string.Join(" ", words.Skip(count));
@@ -221,6 +232,21 @@ namespace BelleVex.Device
                     if (named && element is SearchBar search)
                     {
                         search.Text = text;
+                        return;
+                    }
+                    if (named && element is TimePicker timePicker && TimeSpan.TryParse(text, out TimeSpan time))
+                    {
+                        timePicker.Time = time;
+                        return;
+                    }
+                    if (named && element is DatePicker datePicker && DateTime.TryParse(text, out DateTime date))
+                    {
+                        datePicker.Date = date;
+                        return;
+                    }
+                    if (named && element is Telerik.XamarinForms.Input.RadDatePicker radDatePicker && DateTime.TryParse(text, out DateTime day))
+                    {
+                        radDatePicker.Date = day;
                         return;
                     }
                 }

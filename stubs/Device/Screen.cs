@@ -196,6 +196,12 @@ namespace BelleVex.Device
                     return $"[web {(web.Source as UrlWebViewSource)?.Url}]";
                 case Telerik.XamarinForms.PdfViewer.RadPdfViewer pdf:
                     return null;
+                case Xamarin.Forms.Maps.Map map:
+                    return $"[map: {map.ItemsSource?.Cast<object>().Count() ?? 0} pins]";
+                case Telerik.XamarinForms.Input.RadDatePicker radDate:
+                    return $"[date] {radDate.Date:dd.MM.yyyy}";
+                case Telerik.XamarinForms.Input.RadShapeRating rating:
+                    return $"[rating] {rating.Value}";
                 case Image image:
                     return image.Source is UriImageSource uri ? $"[image {uri.Uri}]" : null;
                 default:

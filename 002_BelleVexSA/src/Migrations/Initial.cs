@@ -69,7 +69,6 @@ namespace BelleVex.SA.Migrations
                     Language = table.Column<string>(type: "TEXT", nullable: true),
                     LastName = table.Column<string>(type: "TEXT", nullable: true),
                     Level = table.Column<string>(type: "TEXT", nullable: true),
-                    ListTypes = table.Column<int>(type: "INTEGER", nullable: false),
                     Mobile = table.Column<string>(type: "TEXT", nullable: true),
                     Mobile2 = table.Column<string>(type: "TEXT", nullable: true),
                     Mobile3 = table.Column<string>(type: "TEXT", nullable: true),

@@ -1,4 +1,5 @@
 using System;
+using BelleVex.SA.Common.Enums;
 using System.Linq;
 using System.ComponentModel.DataAnnotations.Schema;
 
@@ -53,8 +54,6 @@ namespace BelleVex.SA.Common.Entities
 
         public string Level { set; get; }
 
-        public int ListTypes { set; get; }
-
         public string Mobile { set; get; }
 
         public string Mobile2 { set; get; }
@@ -80,6 +79,13 @@ namespace BelleVex.SA.Common.Entities
         public string UserId { set; get; }
 
         public string Zip { set; get; }
+
+        /// <summary>
+        /// The lists the customer is on, as CustomerListType flags: partner and emergency
+        /// contact, from the address types.
+        /// </summary>
+        [NotMapped]
+        public int ListTypes => (AddressTypePartner > 0 ? (int)CustomerListType.Partner : 0) | (AddressTypeEmergency > 0 ? (int)CustomerListType.Emergency : 0);
 
         /// <summary>
         /// The full name, else first and last name.
@@ -120,7 +126,6 @@ namespace BelleVex.SA.Common.Entities
                 Language = customer.Language;
                 LastName = customer.LastName;
                 Level = customer.Level;
-                ListTypes = customer.ListTypes;
                 Mobile = customer.Mobile;
                 Mobile2 = customer.Mobile2;
                 Mobile3 = customer.Mobile3;
