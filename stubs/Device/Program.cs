@@ -209,7 +209,7 @@ namespace BelleVex.Device
         /// </summary>
         private static void Type(string rest)
         {
-            var items = Screen.Items(Screen.CurrentPage);
+            var items = Screen.Reachable(Screen.CurrentPage);
             var words = rest.Split(' ');
             for (int count = words.Length; count > 0; count--)
             {
@@ -223,7 +223,7 @@ namespace BelleVex.Device
                         || string.Equals(element.AutomationId, target, StringComparison.OrdinalIgnoreCase)
                         || (Screen.CurrentPage.FindByName(target) == element)
                         || (i > 0 && string.Equals(items[i - 1].Text, target, StringComparison.OrdinalIgnoreCase))
-                        || (string.IsNullOrEmpty(placeholder) && items[i].Text.StartsWith("[" + target.ToLowerInvariant() + " "));
+                        || (string.IsNullOrEmpty(placeholder) && (items[i].Text.StartsWith("[" + target.ToLowerInvariant() + " ") || items[i].Text.StartsWith("[" + target.ToLowerInvariant() + "]")));
                     if (named && element is InputView input)
                     {
                         input.Text = text;
@@ -242,6 +242,11 @@ namespace BelleVex.Device
                     if (named && element is DatePicker datePicker && DateTime.TryParse(text, out DateTime date))
                     {
                         datePicker.Date = date;
+                        return;
+                    }
+                    if (named && element is Telerik.XamarinForms.Input.RadShapeRating rating && double.TryParse(text, out double stars))
+                    {
+                        rating.Value = stars;
                         return;
                     }
                     if (named && element is Telerik.XamarinForms.Input.RadDatePicker radDatePicker && DateTime.TryParse(text, out DateTime day))

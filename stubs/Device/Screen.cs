@@ -22,6 +22,7 @@ namespace BelleVex.Device
             public object Row;
             public ListView List;
             public Cell Cell;
+            public bool InPopup;
         }
 
         private static readonly System.Reflection.PropertyInfo PlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
@@ -110,6 +111,15 @@ namespace BelleVex.Device
             return items;
         }
 
+        /// <summary>
+        /// What a finger can reach: while a popup is open, only what it shows.
+        /// </summary>
+        public static List<Item> Reachable(Page page)
+        {
+            var items = Items(page);
+            return items.Any(x => x.InPopup) ? items.Where(x => x.InPopup).ToList() : items;
+        }
+
         private static void Walk(Element element, int depth, List<Item> items, object row, ListView list, Cell cell)
         {
             if (element is VisualElement visual && !visual.IsVisible)
@@ -128,7 +138,9 @@ namespace BelleVex.Device
                 {
                     popup.Content.Parent = (Element)bindable;
                 }
+                int first = items.Count;
                 Walk(popup.Content, depth + 1, items, row, list, cell);
+                items.Skip(first).ToList().ForEach(x => x.InPopup = true);
             }
             if (element is ListView listView)
             {
@@ -203,7 +215,10 @@ namespace BelleVex.Device
                 case Telerik.XamarinForms.Input.RadShapeRating rating:
                     return $"[rating] {rating.Value}";
                 case Image image:
-                    return image.Source is UriImageSource uri ? $"[image {uri.Uri}]" : null;
+                    if (image.Source is UriImageSource uri)
+                        return $"[image {uri.Uri}]";
+                    // An image that reacts to a tap is named by its file.
+                    return image.GestureRecognizers.Count > 0 && image.Source is FileImageSource file ? $"[image {file.File}]" : null;
                 default:
                     return null;
             }
@@ -236,10 +251,10 @@ namespace BelleVex.Device
             int hash = text.LastIndexOf('#');
             if (hash > 0 && int.TryParse(text.Substring(hash + 1), out int n) && n > 1)
             {
-                var matches = Items(CurrentPage).Where(kind).Where(x => x.Text.IndexOf(text.Substring(0, hash), StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+                var matches = Reachable(CurrentPage).Where(kind).Where(x => x.Text.IndexOf(text.Substring(0, hash), StringComparison.OrdinalIgnoreCase) >= 0).ToList();
                 return matches.Count >= n ? matches[n - 1] : null;
             }
-            var items = Items(CurrentPage).Where(kind).ToList();
+            var items = Reachable(CurrentPage).Where(kind).ToList();
             bool Bare(Item x, Func<string, bool> test) => test(x.Text.Trim('-', ' ', '[', ']').Replace("button ", "")) || test(x.Text);
             return items.FirstOrDefault(x => Bare(x, t => string.Equals(t, text, StringComparison.OrdinalIgnoreCase)))
                 ?? items.FirstOrDefault(x => x.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);

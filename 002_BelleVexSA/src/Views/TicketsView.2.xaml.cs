@@ -30,6 +30,10 @@ namespace BelleVex.SA.Views
         private void InitializeComponent()
         {
             TicketsPage = this;
+            // As compiled XAML does for x:Name: the row templates find the page by this name.
+            var nameScope = new NameScope();
+            NameScope.SetNameScope(this, nameScope);
+            ((Xamarin.Forms.Internals.INameScope)nameScope).RegisterName("TicketsPage", this);
 
             Resources = new ResourceDictionary();
             Resources.MergedDictionaries.Add(new AppListResources());

@@ -88,6 +88,12 @@ namespace BelleVex.SA.Common.Entities
         public int ListTypes => (AddressTypePartner > 0 ? (int)CustomerListType.Partner : 0) | (AddressTypeEmergency > 0 ? (int)CustomerListType.Emergency : 0);
 
         /// <summary>
+        /// The age in years today, from the birth date where there is one.
+        /// </summary>
+        [NotMapped]
+        public int? CurrentAge => Birthdate.HasValue ? (int)((DateTime.Today - Birthdate.Value.Date).TotalDays / 365.25) : (int?)Age;
+
+        /// <summary>
         /// The full name, else first and last name.
         /// </summary>
         [NotMapped]

@@ -1,0 +1,144 @@
+using System.IO;
+using System.Net;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace BelleVex.Tests
+{
+    public class TicketsTests : IClassFixture<ApiStandIn>
+    {
+        private readonly ApiStandIn api;
+
+        public TicketsTests(ApiStandIn api)
+        {
+            this.api = api;
+        }
+
+        private static string After(string screen, string command) => screen.Substring(screen.IndexOf("> " + command));
+
+        private static string Between(string screen, string command, string next) => After(screen, command).Substring(0, After(screen, command).IndexOf("> " + next));
+
+        private string LoggedIn(string data, params string[] commands)
+        {
+            var all = new System.Collections.Generic.List<string> { "type User anna", "type Password snow1", "type Client demo", "tap Log in" };
+            all.AddRange(commands);
+            return Phone.Run(data, false, all.ToArray());
+        }
+
+        /// <summary>
+        /// A private ticket shows on each day one of its dates covers, in the order of the start.
+        /// </summary>
+        [Fact]
+        public void MyDayShowsTheTicketsWhoseDatesCoverItAndTheGroups()
+        {
+            string screen = LoggedIn(Phone.NewData(this.api.Url), "tap Private bookings", "tap NextButtonIcon", "tap PreviousButtonIcon#2", "tap PreviousButtonIcon#2");
+
+            string today = Between(screen, "tap Private bookings", "tap NextButtonIcon");
+            Assert.Contains("1001 | Lena Huber | 10:00 | 12:00", today);
+            Assert.DoesNotContain("1004", today);
+            Assert.Contains("Blue group | 09:00 | 11:00", today);
+            string tomorrow = Between(screen, "tap NextButtonIcon", "tap PreviousButtonIcon#2");
+            Assert.True(tomorrow.IndexOf("1001 | Lena Huber | 10:00") < tomorrow.IndexOf("1004 | Tom Walker | 14:00"));
+            string yesterday = screen.Substring(screen.LastIndexOf("> tap PreviousButtonIcon#2"));
+            Assert.DoesNotContain("1001", yesterday);
+        }
+
+        [Fact]
+        public void GroupParticipantsAreSortedByNameAndOpenTheirTicket()
+        {
+            string screen = LoggedIn(Phone.NewData(this.api.Url), "tap Private bookings", "tap Blue group", "tap Tom Walker");
+
+            string group = Between(screen, "tap Blue group", "tap Tom Walker");
+            Assert.Contains("Beginners", group);
+            Assert.Contains("Valley station", group);
+            Assert.True(group.IndexOf("1003 | Mia Gruber") < group.IndexOf("1002 | Tom Walker"));
+            Assert.Contains("== TicketDetailsView ==", After(screen, "tap Tom Walker"));
+            Assert.Contains("1002", After(screen, "tap Tom Walker"));
+        }
+
+        [Fact]
+        public void TicketDetailsShowTheTicketTheCustomerAndTheLevelsDone()
+        {
+            string screen = LoggedIn(Phone.NewData(this.api.Url), "tap Private bookings", "tap 1001", "tap SMSButtonIcon", "tap ExtendTimeButtonIcon");
+
+            string details = Between(screen, "tap 1001", "tap SMSButtonIcon");
+            Assert.Contains("Private lesson 2h", details);
+            Assert.Contains("Hotel Alpenrose", details);
+            Assert.Contains("09:45", details);
+            Assert.Matches(@"\d / 2", details);
+            Assert.Contains("[phone] SMS to +43 660 1111111", After(screen, "tap SMSButtonIcon"));
+            Assert.Contains("== UserRequestDetailsView ==", After(screen, "tap ExtendTimeButtonIcon"));
+        }
+
+        [Fact]
+        public void RatingsAreSavedAndSentAndKeptWhenTheServerFails()
+        {
+            using var api = new ApiStandIn();
+            using var proxy = new FailingLevels(api.Url);
+            string screen = Phone.Run(Phone.NewData(proxy.Url), false, "type User anna", "type Password snow1", "type Client demo", "tap Log in",
+                "tap Private bookings", "tap 1001", "tap Edit levels", "tap Parallel turns", "type rating 4", "tap Save", "back", "tap Edit levels", "tap Lift riding", "tap smileyhappy", "tap Save", "ok", "back");
+            proxy.Fail = false;
+
+            Assert.Contains("| Parallel turns | [rating] 4", After(screen, "type rating 4"));
+            Assert.Contains("1 / 2", After(screen, "tap Save").Substring(0, After(screen, "tap Save").IndexOf("> tap Lift riding")));
+            Assert.Contains("[alert] Error: Sync failed:", After(screen, "tap smileyhappy"));
+            Assert.Contains("2 / 2", After(screen, "ok"));
+            Assert.Contains("\"Rating\":4", proxy.Levels);
+        }
+
+        /// <summary>
+        /// Passes every call on to the back end but answers 500 to a level rating after the first.
+        /// </summary>
+        private sealed class FailingLevels : System.IDisposable
+        {
+            private readonly HttpListener listener = new HttpListener();
+            private readonly System.Net.Http.HttpClient http = new System.Net.Http.HttpClient();
+            private int ratings;
+
+            public FailingLevels(string target)
+            {
+                int port = 20000 + System.Environment.ProcessId % 20000;
+                this.Url = $"http://127.0.0.1:{port}";
+                this.listener.Prefixes.Add(this.Url + "/");
+                this.listener.Start();
+                Task.Run(() =>
+                {
+                    while (this.listener.IsListening)
+                    {
+                        var context = this.listener.GetContext();
+                        var request = new System.Net.Http.HttpRequestMessage(new System.Net.Http.HttpMethod(context.Request.HttpMethod), target + context.Request.RawUrl);
+                        string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                        if (body.Length > 0)
+                            request.Content = new System.Net.Http.StringContent(body, System.Text.Encoding.UTF8, "application/json");
+                        if (context.Request.Headers["Authorization"] != null)
+                            request.Headers.TryAddWithoutValidation("Authorization", context.Request.Headers["Authorization"]);
+                        if (context.Request.RawUrl.EndsWith("/levels/UpdateTicketLevel") && this.ratings++ > 0 && this.Fail)
+                        {
+                            context.Response.StatusCode = 500;
+                            context.Response.Close();
+                            continue;
+                        }
+                        var response = this.http.Send(request);
+                        if (context.Request.RawUrl.EndsWith("/levels/UpdateTicketLevel"))
+                            this.Levels += body;
+                        context.Response.StatusCode = (int)response.StatusCode;
+                        byte[] answer = response.Content.ReadAsByteArrayAsync().Result;
+                        context.Response.OutputStream.Write(answer, 0, answer.Length);
+                        context.Response.Close();
+                    }
+                });
+            }
+
+            public string Url { get; }
+
+            public bool Fail { get; set; } = true;
+
+            public string Levels { get; private set; } = string.Empty;
+
+            public void Dispose()
+            {
+                this.listener.Stop();
+            }
+        }
+    }
+}
