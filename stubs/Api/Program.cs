@@ -201,7 +201,7 @@ void FillFromTicket(string client, JsonObject item)
     var ticket = sets["tickets"].FirstOrDefault(t => Same(t["Client"], client) && (string)t["TicketId"] == (string)item["TicketNumber"]);
     if (ticket == null)
         return;
-    item["TicketType"] = (double?)ticket["IsPrivate"] == 1 || ticket["IsPrivate"]?.ToString() == "true" ? "Privat" : "Gruppe";
+    item["TicketType"] = ticket["IsPrivate"]?.ToString() is "true" or "1" ? "Privat" : "Gruppe";
     item["State"] = ticket["Status"]?.DeepClone();
     item["CustomerName"] = ticket["CustomerName"]?.DeepClone();
     item["TicketValidFrom"] = ticket["StartDate"]?.DeepClone();

@@ -205,7 +205,7 @@ namespace BelleVex.Device
         /// <summary>
         /// The field is named by its placeholder, its name, or the label just before it, and a
         /// field without a placeholder by its kind (entry, editor); the rest of the line is typed
-        /// into it.
+        /// into it (a picker takes the item of that text, a time or date picker that time or date).
         /// </summary>
         private static void Type(string rest)
         {
@@ -233,6 +233,16 @@ namespace BelleVex.Device
                     {
                         search.Text = text;
                         return;
+                    }
+                    if (named && element is Picker picker)
+                    {
+                        var choices = picker.Items.Count > 0 ? picker.Items.ToList() : picker.ItemsSource?.Cast<object>().Select(x => x?.ToString()).ToList() ?? new List<string>();
+                        int index = choices.FindIndex(x => string.Equals(x, text, StringComparison.OrdinalIgnoreCase));
+                        if (index >= 0)
+                        {
+                            picker.SelectedIndex = index;
+                            return;
+                        }
                     }
                     if (named && element is TimePicker timePicker && TimeSpan.TryParse(text, out TimeSpan time))
                     {

@@ -12,7 +12,7 @@ namespace BelleVex.SA.Views
     {
         /// <summary>
         /// Builds the row template in code; every resource key it reads must be defined in the
-        /// application resources.
+        /// page's or the application's resources.
         /// </summary>
         DataTemplate LoadTimeItemTemplate()
         {
@@ -21,7 +21,7 @@ namespace BelleVex.SA.Views
                 
                 var cell = new ListViewTemplateCell();
 
-                var rootGrid = new Frame() { Style = (Style)Application.Current.Resources["ListItemBorderStyle"] };
+                var rootGrid = new Frame() { Style = (Style)GetResource("ListItemBorderStyle") };
 
 
                 var tapGestureRecognizer = new TapGestureRecognizer();
@@ -48,12 +48,12 @@ namespace BelleVex.SA.Views
                 syncStateBoxView.SetValue(BoxView.CornerRadiusProperty, new CornerRadiusTypeConverter().ConvertFromInvariantString("6,0,6,0"));
                 // The colour comes from the app-wide converter resource, which must exist when a
                 // row is built.
-                syncStateBoxView.SetBinding(BoxView.BackgroundColorProperty, new Binding("SyncState") { Converter = (IValueConverter)Application.Current.Resources["SyncStatusColorConverter"] });
+                syncStateBoxView.SetBinding(BoxView.BackgroundColorProperty, new Binding("SyncState") { Converter = (IValueConverter)GetResource("SyncStatusColorConverter") });
                 syncStateBoxView.SetValue(BoxView.WidthRequestProperty, (double)10);
 
                 contentGrid.Children.Add(syncStateBoxView);
 
-                var itemTypeLabel = new Label() { Style = (Style)Application.Current.Resources["ListItemHeaderStyle"] };
+                var itemTypeLabel = new Label() { Style = (Style)GetResource("ListItemHeaderStyle") };
                 itemTypeLabel.SetValue(Grid.ColumnProperty, 1);
                 itemTypeLabel.SetBinding(Label.TextProperty, new Binding("ItemTypeString"));
                 itemTypeLabel.SetValue(Label.VerticalOptionsProperty, LayoutOptions.Center);
@@ -61,7 +61,7 @@ namespace BelleVex.SA.Views
 
                 contentGrid.Children.Add(itemTypeLabel);
 
-                var startTimeLabel = new Label() { Style = (Style)Application.Current.Resources["ListItemHeaderStyle"] };
+                var startTimeLabel = new Label() { Style = (Style)GetResource("ListItemHeaderStyle") };
                 startTimeLabel.SetValue(Grid.ColumnProperty, 2);
                 // The colon is escaped so the custom format treats it as a literal, giving e.g.
                 // "08:05".
@@ -70,14 +70,14 @@ namespace BelleVex.SA.Views
 
                 contentGrid.Children.Add(startTimeLabel);
 
-                var endTimeLabel = new Label() { Style = (Style)Application.Current.Resources["ListItemHeaderStyle"] };
+                var endTimeLabel = new Label() { Style = (Style)GetResource("ListItemHeaderStyle") };
                 endTimeLabel.SetValue(Grid.ColumnProperty, 3);
                 endTimeLabel.SetBinding(Label.TextProperty, new Binding(path: "End", stringFormat: "{0:hh\\:mm}"));
                 endTimeLabel.SetValue(Label.VerticalOptionsProperty, LayoutOptions.Center);
 
                 contentGrid.Children.Add(endTimeLabel);
 
-                var deleteButton = new Button() { Style = (Style)Application.Current.Resources["ListItemTrashIconStyle"] };
+                var deleteButton = new Button() { Style = (Style)GetResource("ListItemTrashIconStyle") };
                 deleteButton.SetValue(Grid.ColumnProperty, 4);
                 // Bound through the page like the tap, so deletion is handled by the page view
                 // model, with the tapped entry as parameter.
