@@ -304,19 +304,18 @@ namespace BelleVex.SA.ViewModels
                 {
                     if (hideGroupTicketsInCalendar)
                     {
-                        tickets = await _ticketRepository.GetItemsByConditionAsync(x => !(x.IsPrivate > 0) && !(x.IsGroup > 0) && x.DeletedAt == null);
+                        tickets = await _ticketRepository.GetItemsByConditionAsync(x => x.IsPrivate > 0 && x.DeletedAt == null, true);
                     }
                     else
                     {
-                        // The IsGroup condition admits both values, so this query returns every
-                        // non-private, non-deleted ticket, the same set as the other branch below.
-                        tickets = await _ticketRepository.GetItemsByConditionAsync(x =>  !(x.IsPrivate > 0) && (x.DeletedAt == null && (!(x.IsGroup > 0) || x.IsGroup > 0)));
+                        // Group tickets show beside the private ones.
+                        tickets = await _ticketRepository.GetItemsByConditionAsync(x => (x.IsPrivate > 0 || x.IsGroup > 0) && x.DeletedAt == null, true);
                     }
                     
                 }
                 else
                 {
-                    tickets = await _ticketRepository.GetItemsByConditionAsync(x => !(x.IsPrivate > 0) && x.DeletedAt == null);
+                    tickets = await _ticketRepository.GetItemsByConditionAsync(x => x.IsPrivate > 0 && x.DeletedAt == null, true);
                     groupAssignments = await _groupAssignmentRepository.GetItemsAsync();
                 }
                 

@@ -2,6 +2,7 @@
 // date picker and a rating, as plain Xamarin.Forms views holding the same properties and events.
 using System;
 using System.Collections;
+using System.Linq;
 using Xamarin.Forms;
 
 namespace Telerik.XamarinForms.Input
@@ -62,9 +63,41 @@ namespace Telerik.XamarinForms.Input
         public bool IsCurrentTimeIndicatorVisible { get; set; }
     }
 
+    /// <summary>
+    /// Lists its appointments in the order of their start, each as a row that can be tapped.
+    /// </summary>
     public class RadCalendar : ContentView
     {
-        public static readonly BindableProperty AppointmentsSourceProperty = BindableProperty.Create(nameof(AppointmentsSource), typeof(IEnumerable), typeof(RadCalendar));
+        public static readonly BindableProperty AppointmentsSourceProperty = BindableProperty.Create(nameof(AppointmentsSource), typeof(IEnumerable), typeof(RadCalendar), null, propertyChanged: (b, o, n) => ((RadCalendar)b).Watch(o as System.Collections.Specialized.INotifyCollectionChanged, n as System.Collections.Specialized.INotifyCollectionChanged));
+
+        private readonly StackLayout rows = new StackLayout();
+
+        public RadCalendar()
+        {
+            this.Content = this.rows;
+        }
+
+        private void Watch(System.Collections.Specialized.INotifyCollectionChanged oldItems, System.Collections.Specialized.INotifyCollectionChanged newItems)
+        {
+            if (oldItems != null) oldItems.CollectionChanged -= this.OnAppointmentsChanged;
+            if (newItems != null) newItems.CollectionChanged += this.OnAppointmentsChanged;
+            this.Show();
+        }
+
+        private void OnAppointmentsChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e) => this.Show();
+
+        private void Show()
+        {
+            this.rows.Children.Clear();
+            foreach (var appointment in this.AppointmentsSource?.OfType<IAppointment>().OrderBy(x => x.StartDate).ToList() ?? new System.Collections.Generic.List<IAppointment>())
+            {
+                var row = new Label { Text = $"{appointment.StartDate:dd.MM. HH:mm}-{appointment.EndDate:HH:mm} {appointment.Title} ({appointment.Color.ToHex()})" };
+                var tap = new TapGestureRecognizer();
+                tap.Tapped += (s, e) => this.TapAppointment(appointment);
+                row.GestureRecognizers.Add(tap);
+                this.rows.Children.Add(row);
+            }
+        }
 
         public static readonly BindableProperty DisplayDateProperty = BindableProperty.Create(nameof(DisplayDate), typeof(DateTime), typeof(RadCalendar), DateTime.Today, BindingMode.TwoWay);
 
