@@ -22,10 +22,11 @@ namespace BelleVex.SA.Views
             var listTypeLabel = new Label();
             listTypeLabel.SetBinding(Label.TextProperty, "UserRequest.ListType");
 
-            var backButton = new Button();
+            Resources = new ResourceDictionary { MergedDictionaries = { new Resources.AppResources() } };
+            var backButton = new Button { Text = (string)Resources["BackButtonIcon"] };
             backButton.SetBinding(Button.CommandProperty, nameof(UserRequestDetailsViewModel.AppBarLeftButtonCommand));
 
-            var saveButton = new Button();
+            var saveButton = new Button { Text = Localization.AppResources.btt_Save };
             saveButton.SetBinding(Button.CommandProperty, nameof(UserRequestDetailsViewModel.SaveCommand));
             // Save is hidden rather than disabled when the request cannot be edited.
             saveButton.SetBinding(IsVisibleProperty, nameof(UserRequestDetailsViewModel.AllowEdit));
@@ -82,6 +83,40 @@ namespace BelleVex.SA.Views
             };
             ticketDataRecord.SetBinding(IsVisibleProperty, nameof(UserRequestDetailsViewModel.ShowTicketDataRecord));
 
+            // The customer data and ski race records, with what the view model offers for them.
+            var levelPicker = new Picker { Title = Localization.AppResources.label_UserRequestLevel };
+            levelPicker.SetBinding(Picker.ItemsSourceProperty, nameof(UserRequestDetailsViewModel.AllLevelInfos));
+            levelPicker.SetBinding(Picker.SelectedItemProperty, nameof(UserRequestDetailsViewModel.SelectedLevelInfo), BindingMode.TwoWay);
+            levelPicker.SetBinding(IsEnabledProperty, nameof(UserRequestDetailsViewModel.AllowEdit));
+            var customerDataRecord = new StackLayout
+            {
+                Children =
+                {
+                    CreateEntry(Localization.AppResources.label_UserRequestMobile1, "UserRequest.CustomerDataMobile1", nameof(UserRequestDetailsViewModel.AllowEdit)),
+                    CreateEntry(Localization.AppResources.label_UserRequestMobile2, "UserRequest.CustomerDataMobile2", nameof(UserRequestDetailsViewModel.AllowEdit)),
+                    CreateEntry(Localization.AppResources.label_UserRequestMobile3, "UserRequest.CustomerDataMobile3", nameof(UserRequestDetailsViewModel.AllowEdit)),
+                    levelPicker,
+                    CreateNotesEditor(true)
+                }
+            };
+            customerDataRecord.SetBinding(IsVisibleProperty, nameof(UserRequestDetailsViewModel.ShowCustomerDataRecord));
+
+            var skiRaceAdd = new Label { Text = Localization.AppResources.label_UserRequestSkiRaceAdd };
+            skiRaceAdd.SetBinding(IsVisibleProperty, nameof(UserRequestDetailsViewModel.ShowSkiRaceAdd));
+            var skiRaceRemove = new Label { Text = Localization.AppResources.label_UserRequestSkiRaceRemove };
+            skiRaceRemove.SetBinding(IsVisibleProperty, nameof(UserRequestDetailsViewModel.ShowSkiRaceRemove));
+            var skiRaceRecord = new StackLayout
+            {
+                Children =
+                {
+                    skiRaceAdd,
+                    skiRaceRemove,
+                    CreateEntry(Localization.AppResources.label_UserRequestSkiRaceCustomer, "UserRequest.CustomerName", nameof(UserRequestDetailsViewModel.AllowEditCustomerName)),
+                    CreateNotesEditor(true)
+                }
+            };
+            skiRaceRecord.SetBinding(IsVisibleProperty, nameof(UserRequestDetailsViewModel.ShowSkiRaceRecord));
+
             // The scroll view keeps the lower records reachable when the content is taller than
             // the screen.
             Content = new ScrollView
@@ -99,10 +134,20 @@ namespace BelleVex.SA.Views
                         statusDetailLabel,
                         absenceRecord,
                         ticketExtensionRecord,
-                        ticketDataRecord
+                        ticketDataRecord,
+                        customerDataRecord,
+                        skiRaceRecord
                     }
                 }
             };
+        }
+
+        private Entry CreateEntry(string placeholder, string path, string enabledPath)
+        {
+            var entry = new Entry { Placeholder = placeholder };
+            entry.SetBinding(Entry.TextProperty, path, BindingMode.TwoWay);
+            entry.SetBinding(IsEnabledProperty, enabledPath);
+            return entry;
         }
 
         private RadDatePicker CreateDatePicker(string path)
