@@ -215,7 +215,9 @@ async Task<JsonObject> Body(HttpRequest request) => JsonNode.Parse(await new Str
 
 static bool Same(JsonNode a, JsonNode b) => string.Equals((string)a, (string)b, StringComparison.OrdinalIgnoreCase);
 
-static string Now() => DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
+// With milliseconds: the app asks for what came after a whole second, so a change made within the
+// second of its last fetch still comes with the next one.
+static string Now() => DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.InvariantCulture);
 
 static DateTime Time(object value) => value switch
 {
