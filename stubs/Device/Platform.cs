@@ -101,7 +101,7 @@ namespace BelleVex.Device
 
         public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => await new HttpClient().GetStreamAsync(uri);
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => new Store(Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "store"));
 
         public void OpenUriAction(Uri uri) => Console.WriteLine($"[phone] open {uri}");
 
@@ -159,6 +159,34 @@ namespace BelleVex.Device
             _timer?.Dispose();
             _timer = null;
         }
+    }
+
+    /// <summary>
+    /// The app's own files (Xamarin.Forms keeps its image cache there), in a folder.
+    /// </summary>
+    public sealed class Store : IIsolatedStorageFile
+    {
+        private readonly string _root;
+
+        public Store(string root)
+        {
+            _root = root;
+            Directory.CreateDirectory(root);
+        }
+
+        private string Full(string path) => Path.Combine(_root, path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTime(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     public sealed class SystemResources : ISystemResourcesProvider

@@ -217,7 +217,10 @@ namespace BelleVex.Device
                 case Image image:
                     if (image.Source is UriImageSource uri)
                         return $"[image {uri.Uri}]";
-                    // An image that reacts to a tap is named by its file.
+                    // A file the app downloaded shows with its size; an image that reacts to a tap is
+                    // named by its file.
+                    if (image.Source is FileImageSource local && System.IO.File.Exists(local.File))
+                        return $"[image {local.File} ({new System.IO.FileInfo(local.File).Length} bytes)]";
                     return image.GestureRecognizers.Count > 0 && image.Source is FileImageSource file ? $"[image {file.File}]" : null;
                 default:
                     return null;

@@ -26,7 +26,7 @@ namespace BelleVex.SA.Services.Info
 
         public string GetDownloadPath()
         {
-            return System.IO.Path.Combine(FileSystem.AppDataDirectory, "Download");
+            return System.IO.Directory.CreateDirectory(System.IO.Path.Combine(FileSystem.AppDataDirectory, "Download")).FullName;
         }
     }
 }
