@@ -56,18 +56,22 @@ namespace BelleVex.Tests
         }
 
         /// <summary>
-        /// The TimeRecordingTimeAccess letters: "R" reads the times but neither adds nor deletes.
+        /// The TimeRecordingTimeAccess letters: "R" reads the times but neither adds nor deletes;
+        /// and after DisableTimeRecordingAfter (00:00 for ben) the record can no longer be edited.
         /// </summary>
         [Fact]
-        public void ReadOnlyAccessOffersNoNewOrDeletedTimes()
+        public void ReadOnlyAccessAndTheDisableTimeLockTheRecord()
         {
             using var api = new ApiStandIn();
             string screen = Phone.Run(Phone.NewData(api.Url), false, "type User ben", "type Password snow2", "type Client demo", "tap Log in",
-                "tap Time recording", "tap AddCircleButtonIcon");
+                "tap Time recording", "tap AddCircleButtonIcon", "type Meals 2");
 
             string page = After(screen, "tap AddCircleButtonIcon");
             Assert.Contains("Times", page);
             Assert.DoesNotContain("[button PlusButtonIcon]\nMeals", page.Replace("\r", ""));
+            Assert.Contains("[button Missing ticket] (disabled)", page);
+            Assert.Contains("[device] Meals is disabled", After(screen, "type Meals 2"));
+            Assert.Empty(Stored(api, "timerecordings").Where(x => (double?)x["MealsTotal"] == 2));
         }
     }
 }

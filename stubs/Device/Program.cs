@@ -162,6 +162,11 @@ namespace BelleVex.Device
         private static void Tap(string text)
         {
             var item = Screen.Find(text, x => true);
+            if (item != null && !item.Enabled)
+            {
+                Console.WriteLine($"[device] {text} is disabled");
+                return;
+            }
             switch (item?.Element)
             {
                 case null:
@@ -224,6 +229,11 @@ namespace BelleVex.Device
                         || (Screen.CurrentPage.FindByName(target) == element)
                         || (i > 0 && string.Equals(items[i - 1].Text, target, StringComparison.OrdinalIgnoreCase))
                         || (string.IsNullOrEmpty(placeholder) && (items[i].Text.StartsWith("[" + target.ToLowerInvariant() + " ") || items[i].Text.StartsWith("[" + target.ToLowerInvariant() + "]")));
+                    if (named && !items[i].Enabled && (element is InputView || element is Picker || element is SearchBar))
+                    {
+                        Console.WriteLine($"[device] {target} is disabled");
+                        return;
+                    }
                     if (named && element is InputView input)
                     {
                         input.Text = text;

@@ -23,6 +23,7 @@ namespace BelleVex.Device
             public ListView List;
             public Cell Cell;
             public bool InPopup;
+            public bool Enabled;
         }
 
         private static readonly System.Reflection.PropertyInfo PlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
@@ -129,7 +130,17 @@ namespace BelleVex.Device
             string text = Describe(element);
             if (text != null)
             {
-                items.Add(new Item { Element = element, Text = text, Depth = depth, Row = row, List = list, Cell = cell });
+                // As on a phone, an element is disabled when it or any element around it is.
+                bool enabled = true;
+                for (Element e = element; e != null; e = e.Parent)
+                {
+                    enabled &= !(e is VisualElement v) || v.IsEnabled;
+                }
+                if (!enabled && !text.EndsWith("(disabled)]") && (element is Button || element is InputView || element is Picker || element is Switch))
+                {
+                    text += " (disabled)";
+                }
+                items.Add(new Item { Element = element, Text = text, Depth = depth, Row = row, List = list, Cell = cell, Enabled = enabled });
             }
             if (element is BindableObject bindable && RadPopup.GetPopup(bindable) is RadPopup popup && popup.IsOpen && popup.Content != null)
             {
