@@ -11,8 +11,6 @@ namespace BelleVex.Tests
             this.api = api;
         }
 
-        private static string After(string screen, string command) => screen.Substring(screen.IndexOf("> " + command));
-
         [Fact]
         public void CalendarListsMyTicketsGroupsAndDispositionsButNotTheRoughOnes()
         {
@@ -20,14 +18,14 @@ namespace BelleVex.Tests
                 "menu", "tap Calendar", "tap Lena Huber", "tap InfoButtonIcon");
 
             string today = System.DateTime.Today.ToString("dd.MM.");
-            string calendar = After(screen, "tap Calendar");
+            string calendar = Phone.After(screen, "tap Calendar");
             Assert.Contains(today + " 09:00-11:00 Blue group", calendar);
             Assert.Contains(today + " 10:00-12:00 Lena Huber", calendar);
             Assert.Contains(today + " 13:00-14:00 Lift duty (#FF3A7ABE)", calendar);
             Assert.Contains(System.DateTime.Today.AddDays(1).ToString("dd.MM.") + " 14:00-15:00 Tom Walker", calendar);
             Assert.DoesNotContain("Rough plan", calendar);
-            Assert.Contains("Meeting point: Valley station", After(screen, "tap Lena Huber"));
-            Assert.Contains("== TicketDetailsView ==", After(screen, "tap InfoButtonIcon"));
+            Assert.Contains("Meeting point: Valley station", Phone.After(screen, "tap Lena Huber"));
+            Assert.Contains("== TicketDetailsView ==", Phone.After(screen, "tap InfoButtonIcon"));
         }
     }
 }

@@ -13,8 +13,6 @@ namespace BelleVex.Tests
             this.api = api;
         }
 
-        private static string After(string screen, string command) => screen.Substring(screen.IndexOf("> " + command));
-
         [Fact]
         public void LoginRefusesWrongPasswordsAndOtherRolesAndLetsStaffIn()
         {
@@ -24,10 +22,10 @@ namespace BelleVex.Tests
                 "type User office", "type Password desk1", "tap Log in",
                 "type User anna", "type Password snow1", "tap Log in");
 
-            Assert.Contains("Invalid client, user or password.", After(screen, "type Password wrong"));
-            Assert.Contains("[entry Password] \n", After(screen, "type Password wrong").Replace("\r", ""));
-            Assert.Contains("Invalid client, user or password.", After(screen, "type Password desk1"));
-            var home = After(screen, "type Password snow1");
+            Assert.Contains("Invalid client, user or password.", Phone.After(screen, "type Password wrong"));
+            Assert.Contains("[entry Password] \n", Phone.After(screen, "type Password wrong").Replace("\r", ""));
+            Assert.Contains("Invalid client, user or password.", Phone.After(screen, "type Password desk1"));
+            var home = Phone.After(screen, "type Password snow1");
             Assert.Contains("== HomeView ==", home);
             Assert.Contains("Anna Berg", home);
             Assert.Contains("Welcome to the season!", home);
@@ -38,7 +36,7 @@ namespace BelleVex.Tests
         {
             string screen = Phone.Run(Phone.NewData("http://127.0.0.1:9"), false, "type User anna", "type Password snow1", "type Client demo", "tap Log in");
 
-            Assert.Contains("Login failed.", After(screen, "tap Log in"));
+            Assert.Contains("Login failed.", Phone.After(screen, "tap Log in"));
         }
 
         [Fact]
@@ -52,8 +50,8 @@ namespace BelleVex.Tests
                 "menu", "tap Log off", "ok", "type User anna", "type Password other", "tap Log in");
 
             Assert.Contains("== HomeView ==", resumed);
-            Assert.Contains("== HomeView ==", After(offline, "type Password snow1"));
-            Assert.Contains("Offline: only the last user can log in", After(offline, "type Password other"));
+            Assert.Contains("== HomeView ==", Phone.After(offline, "type Password snow1"));
+            Assert.Contains("Offline: only the last user can log in", Phone.After(offline, "type Password other"));
         }
 
         [Fact]
@@ -63,16 +61,16 @@ namespace BelleVex.Tests
             string screen = Phone.Run(data, false, "type User anna", "type Password snow1", "type Client demo", "tap Log in",
                 "tap Private bookings", "back", "menu", "tap Customers", "back", "tap SyncIcon");
 
-            var home = After(screen, "tap Log in");
+            var home = Phone.After(screen, "tap Log in");
             Assert.Contains("1\nPrivate bookings", home.Replace("\r", ""));
             Assert.Contains("2\nGroup bookings", home.Replace("\r", ""));
             Assert.Contains("1\nTeam notifications", home.Replace("\r", ""));
-            Assert.Contains("== TicketsView ==", After(screen, "tap Private bookings"));
-            Assert.Contains("Lena Huber", After(screen, "tap Private bookings"));
-            Assert.Contains("Dashboard", After(screen, "menu"));
-            Assert.Contains("| Custom", After(screen, "menu"));
-            Assert.Contains("== CustomersView ==", After(screen, "tap Customers"));
-            Assert.Contains("== HomeView ==", After(screen, "tap SyncIcon"));
+            Assert.Contains("== TicketsView ==", Phone.After(screen, "tap Private bookings"));
+            Assert.Contains("Lena Huber", Phone.After(screen, "tap Private bookings"));
+            Assert.Contains("Dashboard", Phone.After(screen, "menu"));
+            Assert.Contains("| Custom", Phone.After(screen, "menu"));
+            Assert.Contains("== CustomersView ==", Phone.After(screen, "tap Customers"));
+            Assert.Contains("== HomeView ==", Phone.After(screen, "tap SyncIcon"));
         }
     }
 }

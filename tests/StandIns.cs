@@ -3,6 +3,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using System.Text.Json.Nodes;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.RegularExpressions;
 using BelleVex.ODBC;
@@ -85,6 +88,22 @@ namespace BelleVex.Tests
             }
         }
 
+        /// <summary>
+        /// A client logged in as the given user.
+        /// </summary>
+        public HttpClient As(string user, string password)
+        {
+            var http = new HttpClient { BaseAddress = new Uri(this.Url) };
+            var login = http.PostAsync("/authenticate", new StringContent($"{{\"Username\":\"{user}\",\"Password\":\"{password}\",\"Client\":\"demo\"}}", Encoding.UTF8, "application/json")).Result;
+            http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)JsonNode.Parse(login.Content.ReadAsStringAsync().Result)["Token"]);
+            return http;
+        }
+
+        /// <summary>
+        /// The records of a set that belong to anna (U1).
+        /// </summary>
+        public JsonArray Stored(string set) => JsonNode.Parse(this.As("anna", "snow1").GetStringAsync($"/{set}/forInstructor/U1").Result).AsArray();
+
         public void Dispose()
         {
             this.process.Kill();
@@ -107,6 +126,16 @@ namespace BelleVex.Tests
             }
             return folder;
         }
+
+        /// <summary>
+        /// What the screen showed from the given command on.
+        /// </summary>
+        public static string After(string screen, string command) => screen.Substring(screen.IndexOf("> " + command));
+
+        public static string Between(string screen, string command, string next) => After(screen, command).Substring(0, After(screen, command).IndexOf("> " + next));
+
+        public static string LoggedIn(string data, string user, string password, params string[] commands) =>
+            Run(data, false, new[] { "type User " + user, "type Password " + password, "type Client demo", "tap Log in" }.Concat(commands).ToArray());
 
         public static string Run(string data, bool offline, params string[] commands)
         {

@@ -17,17 +17,6 @@ namespace BelleVex.Tests
             this.api = api;
         }
 
-        private static HttpClient As(string url, string user, string password)
-        {
-            var http = new HttpClient { BaseAddress = new System.Uri(url) };
-            var login = http.PostAsync("/authenticate", new StringContent($"{{\"Username\":\"{user}\",\"Password\":\"{password}\",\"Client\":\"demo\"}}", Encoding.UTF8, "application/json")).Result;
-            string token = (string)JsonNode.Parse(login.Content.ReadAsStringAsync().Result)["Token"];
-            http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
-            return http;
-        }
-
-        private static string After(string screen, string command) => screen.Substring(screen.IndexOf("> " + command));
-
         /// <summary>
         /// Changes and deletions come with the next sync, after the watermarks of the first; a
         /// local change the back end no longer knows (404 on PUT) is posted again.
@@ -37,7 +26,7 @@ namespace BelleVex.Tests
         {
             string data = Phone.NewData(this.api.Url);
             Phone.Run(data, false, "type User anna", "type Password snow1", "type Client demo", "tap Log in");
-            var http = As(this.api.Url, "anna", "snow1");
+            var http = this.api.As("anna", "snow1");
             http.PostAsync("/teamnotifications", new StringContent("{\"Id\":\"N9\",\"ReceiverId\":\"U1\",\"SenderId\":\"U3\",\"Message\":\"Bring helmets\",\"Status\":\"OK\"}", Encoding.UTF8, "application/json")).Wait();
             http.PutAsync("/teamnotifications/N1", new StringContent("{\"Message\":\"Staff meeting moved to 18:00.\"}", Encoding.UTF8, "application/json")).Wait();
             http.DeleteAsync("/teamnotifications/N2").Wait();
@@ -46,9 +35,9 @@ namespace BelleVex.Tests
             using var other = new ApiStandIn();
             File.WriteAllText(Path.Combine(data, "preferences.json"), File.ReadAllText(Path.Combine(data, "preferences.json")).Replace(this.api.Url, other.Url));
             Phone.Run(data, false, "tap SyncIcon");
-            var stored = JsonNode.Parse(As(other.Url, "anna", "snow1").GetStringAsync("/teamnotifications/forInstructor/U1").Result).AsArray();
+            var stored = JsonNode.Parse(other.As("anna", "snow1").GetStringAsync("/teamnotifications/forInstructor/U1").Result).AsArray();
 
-            var list = After(screen, "tap Team notifications");
+            var list = Phone.After(screen, "tap Team notifications");
             Assert.Contains("Staff meeting moved to 18:00.", list);
             Assert.Contains("Bring helmets", list);
             Assert.DoesNotContain("New lift passes", list);

@@ -14,30 +14,19 @@ namespace BelleVex.Tests
             this.api = api;
         }
 
-        private static string After(string screen, string command) => screen.Substring(screen.IndexOf("> " + command));
-
-        private static string Between(string screen, string command, string next) => After(screen, command).Substring(0, After(screen, command).IndexOf("> " + next));
-
-        private string LoggedIn(string data, params string[] commands)
-        {
-            var all = new System.Collections.Generic.List<string> { "type User anna", "type Password snow1", "type Client demo", "tap Log in" };
-            all.AddRange(commands);
-            return Phone.Run(data, false, all.ToArray());
-        }
-
         /// <summary>
         /// A private ticket shows on each day one of its dates covers, in the order of the start.
         /// </summary>
         [Fact]
         public void MyDayShowsTheTicketsWhoseDatesCoverItAndTheGroups()
         {
-            string screen = LoggedIn(Phone.NewData(this.api.Url), "tap Private bookings", "tap NextButtonIcon", "tap PreviousButtonIcon#2", "tap PreviousButtonIcon#2");
+            string screen = Phone.LoggedIn(Phone.NewData(this.api.Url), "anna", "snow1", "tap Private bookings", "tap NextButtonIcon", "tap PreviousButtonIcon#2", "tap PreviousButtonIcon#2");
 
-            string today = Between(screen, "tap Private bookings", "tap NextButtonIcon");
+            string today = Phone.Between(screen, "tap Private bookings", "tap NextButtonIcon");
             Assert.Contains("1001 | Lena Huber | 10:00 | 12:00", today);
             Assert.DoesNotContain("1004", today);
             Assert.Contains("Blue group | 09:00 | 11:00", today);
-            string tomorrow = Between(screen, "tap NextButtonIcon", "tap PreviousButtonIcon#2");
+            string tomorrow = Phone.Between(screen, "tap NextButtonIcon", "tap PreviousButtonIcon#2");
             Assert.True(tomorrow.IndexOf("1001 | Lena Huber | 10:00") < tomorrow.IndexOf("1004 | Tom Walker | 14:00"));
             string yesterday = screen.Substring(screen.LastIndexOf("> tap PreviousButtonIcon#2"));
             Assert.DoesNotContain("1001", yesterday);
@@ -46,28 +35,28 @@ namespace BelleVex.Tests
         [Fact]
         public void GroupParticipantsAreSortedByNameAndOpenTheirTicket()
         {
-            string screen = LoggedIn(Phone.NewData(this.api.Url), "tap Private bookings", "tap Blue group", "tap Tom Walker");
+            string screen = Phone.LoggedIn(Phone.NewData(this.api.Url), "anna", "snow1", "tap Private bookings", "tap Blue group", "tap Tom Walker");
 
-            string group = Between(screen, "tap Blue group", "tap Tom Walker");
+            string group = Phone.Between(screen, "tap Blue group", "tap Tom Walker");
             Assert.Contains("Beginners", group);
             Assert.Contains("Valley station", group);
             Assert.True(group.IndexOf("1003 | Mia Gruber") < group.IndexOf("1002 | Tom Walker"));
-            Assert.Contains("== TicketDetailsView ==", After(screen, "tap Tom Walker"));
-            Assert.Contains("1002", After(screen, "tap Tom Walker"));
+            Assert.Contains("== TicketDetailsView ==", Phone.After(screen, "tap Tom Walker"));
+            Assert.Contains("1002", Phone.After(screen, "tap Tom Walker"));
         }
 
         [Fact]
         public void TicketDetailsShowTheTicketTheCustomerAndTheLevelsDone()
         {
-            string screen = LoggedIn(Phone.NewData(this.api.Url), "tap Private bookings", "tap 1001", "tap SMSButtonIcon", "tap ExtendTimeButtonIcon");
+            string screen = Phone.LoggedIn(Phone.NewData(this.api.Url), "anna", "snow1", "tap Private bookings", "tap 1001", "tap SMSButtonIcon", "tap ExtendTimeButtonIcon");
 
-            string details = Between(screen, "tap 1001", "tap SMSButtonIcon");
+            string details = Phone.Between(screen, "tap 1001", "tap SMSButtonIcon");
             Assert.Contains("Private lesson 2h", details);
             Assert.Contains("Hotel Alpenrose", details);
             Assert.Contains("09:45", details);
             Assert.Matches(@"\d / 2", details);
-            Assert.Contains("[phone] SMS to +43 660 1111111", After(screen, "tap SMSButtonIcon"));
-            Assert.Contains("== UserRequestDetailsView ==", After(screen, "tap ExtendTimeButtonIcon"));
+            Assert.Contains("[phone] SMS to +43 660 1111111", Phone.After(screen, "tap SMSButtonIcon"));
+            Assert.Contains("== UserRequestDetailsView ==", Phone.After(screen, "tap ExtendTimeButtonIcon"));
         }
 
         [Fact]
@@ -79,10 +68,10 @@ namespace BelleVex.Tests
                 "tap Private bookings", "tap 1001", "tap Edit levels", "tap Parallel turns", "type rating 4", "tap Save", "back", "tap Edit levels", "tap Lift riding", "tap smileyhappy", "tap Save", "ok", "back");
             proxy.Fail = false;
 
-            Assert.Contains("| Parallel turns | [rating] 4", After(screen, "type rating 4"));
-            Assert.Contains("1 / 2", After(screen, "tap Save").Substring(0, After(screen, "tap Save").IndexOf("> tap Lift riding")));
-            Assert.Contains("[alert] Error: Sync failed:", After(screen, "tap smileyhappy"));
-            Assert.Contains("2 / 2", After(screen, "ok"));
+            Assert.Contains("| Parallel turns | [rating] 4", Phone.After(screen, "type rating 4"));
+            Assert.Contains("1 / 2", Phone.After(screen, "tap Save").Substring(0, Phone.After(screen, "tap Save").IndexOf("> tap Lift riding")));
+            Assert.Contains("[alert] Error: Sync failed:", Phone.After(screen, "tap smileyhappy"));
+            Assert.Contains("2 / 2", Phone.After(screen, "ok"));
             Assert.Contains("\"Rating\":4", proxy.Levels);
         }
 

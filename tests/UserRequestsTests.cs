@@ -9,23 +9,6 @@ namespace BelleVex.Tests
 {
     public class UserRequestsTests
     {
-        private static string After(string screen, string command) => screen.Substring(screen.IndexOf("> " + command));
-
-        private static string Between(string screen, string command, string next) => After(screen, command).Substring(0, After(screen, command).IndexOf("> " + next));
-
-        private static HttpClient Anna(ApiStandIn api)
-        {
-            var http = new HttpClient { BaseAddress = new System.Uri(api.Url) };
-            var login = http.PostAsync("/authenticate", new StringContent("{\"Username\":\"anna\",\"Password\":\"snow1\",\"Client\":\"demo\"}", Encoding.UTF8, "application/json")).Result;
-            http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)JsonNode.Parse(login.Content.ReadAsStringAsync().Result)["Token"]);
-            return http;
-        }
-
-        private static JsonArray Requests(ApiStandIn api) => JsonNode.Parse(Anna(api).GetStringAsync("/userrequests/forInstructor/U1").Result).AsArray();
-
-        private static string Login(string data, params string[] commands) =>
-            Phone.Run(data, false, new[] { "type User anna", "type Password snow1", "type Client demo", "tap Log in" }.Concat(commands).ToArray());
-
         /// <summary>
         /// An absence is posted; while neither accepted nor rejected it can be saved again, once
         /// the back end accepts it, it shows so and can no longer be saved.
@@ -35,31 +18,31 @@ namespace BelleVex.Tests
         {
             using var api = new ApiStandIn();
             string data = Phone.NewData(api.Url);
-            string screen = Login(data, "menu", "tap User requests", "tap PlusButtonIcon", "type editor Dentist", "tap Save");
-            Anna(api).PutAsync("/userrequests/R1", new StringContent("{\"IsAccepted\":1}", Encoding.UTF8, "application/json")).Wait();
+            string screen = Phone.LoggedIn(data, "anna", "snow1", "menu", "tap User requests", "tap PlusButtonIcon", "type editor Dentist", "tap Save");
+            api.As("anna", "snow1").PutAsync("/userrequests/R1", new StringContent("{\"IsAccepted\":1}", Encoding.UTF8, "application/json")).Wait();
             string later = Phone.Run(data, false, "menu", "tap User requests", "tap " + System.DateTime.Today.AddDays(-3).ToString("dd.MM.yyyy"), "back", "tap " + System.DateTime.Today.ToString("dd.MM.yyyy"));
 
-            Assert.Contains("[button Save]", After(screen, "tap PlusButtonIcon"));
-            var posted = Requests(api).Single(x => (string)x["Notes"] == "Dentist");
+            Assert.Contains("[button Save]", Phone.After(screen, "tap PlusButtonIcon"));
+            var posted = api.Stored("userrequests").Single(x => (string)x["Notes"] == "Dentist");
             Assert.Equal(1, (double)posted["IsAbsenceRecord"]);
             Assert.Equal(System.DateTime.Today.AddDays(1), System.DateTime.Parse((string)posted["AbsenceBegin"]).Date);
-            string list = After(screen, "tap Save");
+            string list = Phone.After(screen, "tap Save");
             Assert.True(list.IndexOf(System.DateTime.Today.ToString("dd.MM.yyyy")) < list.IndexOf(System.DateTime.Today.AddDays(-3).ToString("dd.MM.yyyy")));
-            string accepted = Between(later, "tap " + System.DateTime.Today.AddDays(-3).ToString("dd.MM.yyyy"), "back");
+            string accepted = Phone.Between(later, "tap " + System.DateTime.Today.AddDays(-3).ToString("dd.MM.yyyy"), "back");
             Assert.Contains("Accepted", accepted);
             Assert.DoesNotContain("[button Save]", accepted);
-            Assert.Contains("[button Save]", After(later, "tap " + System.DateTime.Today.ToString("dd.MM.yyyy")));
+            Assert.Contains("[button Save]", Phone.After(later, "tap " + System.DateTime.Today.ToString("dd.MM.yyyy")));
         }
 
         [Fact]
         public void ChangeRequestsComePrefilledAndOnlySavedOnesAreSent()
         {
             using var api = new ApiStandIn();
-            string screen = Login(Phone.NewData(api.Url), "menu", "tap Customers", "tap Lena Huber", "tap Customer data", "tap Save",
+            string screen = Phone.LoggedIn(Phone.NewData(api.Url), "anna", "snow1", "menu", "tap Customers", "tap Lena Huber", "tap Customer data", "tap Save",
                 "back", "back", "tap Private bookings", "tap 1001", "tap ExtendTimeButtonIcon", "back");
 
-            Assert.Contains("[entry Mobile 1]", After(screen, "tap Customer data"));
-            var requests = Requests(api);
+            Assert.Contains("[entry Mobile 1]", Phone.After(screen, "tap Customer data"));
+            var requests = api.Stored("userrequests");
             var customerData = requests.Single(x => (double?)x["IsCustomerDataRecord"] == 1);
             Assert.Equal("C1", (string)customerData["CustomerId"]);
             Assert.Equal(2, requests.Count);
@@ -69,15 +52,15 @@ namespace BelleVex.Tests
         public void SkiRacesShowTheirAttendeesAndTakeLateEntriesAndWithdrawals()
         {
             using var api = new ApiStandIn();
-            string screen = Login(Phone.NewData(api.Url), "menu", "tap Ski races", "tap Race slope", "tap AddCircleButtonIcon", "type Customer Mia Gruber", "tap Save",
+            string screen = Phone.LoggedIn(Phone.NewData(api.Url), "anna", "snow1", "menu", "tap Ski races", "tap Race slope", "tap AddCircleButtonIcon", "type Customer Mia Gruber", "tap Save",
                 "tap TrashButtonIcon#2", "tap Save");
 
-            string race = Between(screen, "tap Race slope", "tap AddCircleButtonIcon");
+            string race = Phone.Between(screen, "tap Race slope", "tap AddCircleButtonIcon");
             Assert.Contains("Kids race", race);
             Assert.True(race.IndexOf("Lena Huber | 1") < race.IndexOf("Tom Walker | 2"));
-            Assert.Contains("Ski race late entry", After(screen, "tap AddCircleButtonIcon"));
-            Assert.Contains("Ski race withdrawal", After(screen, "tap TrashButtonIcon#2"));
-            var races = Requests(api).Where(x => (double?)x["IsSkiRaceChange"] == 1).ToList();
+            Assert.Contains("Ski race late entry", Phone.After(screen, "tap AddCircleButtonIcon"));
+            Assert.Contains("Ski race withdrawal", Phone.After(screen, "tap TrashButtonIcon#2"));
+            var races = api.Stored("userrequests").Where(x => (double?)x["IsSkiRaceChange"] == 1).ToList();
             Assert.Contains(races, x => (string)x["CustomerName"] == "Mia Gruber");
             Assert.Contains(races, x => (string)x["CustomerName"] == "Tom Walker");
         }
