@@ -30,12 +30,13 @@ namespace BelleVex.Tests
         public void CustomerDetailsCallTextMailAndCopyOrSayWhatIsMissing()
         {
             string screen = Phone.LoggedIn(Phone.NewData(this.api.Url), "anna", "snow1", "menu", "tap Customers", "tap Lena Huber", "tap PhoneButtonIcon", "tap SMSButtonIcon", "tap CopyButtonIcon", "ok",
-                "back", "tap Tom Walker", "tap SMSButtonIcon", "ok", "tap MailButtonIcon", "ok", "tap PhoneButtonIcon", "tap Customer data");
+                "back", "tap Tom Walker", "tap SMSButtonIcon", "ok", "tap MailButtonIcon", "ok", "tap PhoneButtonIcon", "tap Customer data", "back", "back", "tap Mia Gruber");
 
             Assert.Contains("[phone] call +43 660 1111111", Phone.After(screen, "tap Lena Huber"));
             Assert.Contains("[phone] SMS to +43 660 1111111", Phone.After(screen, "tap Lena Huber"));
             Assert.Contains("[alert] Copied to clipboard: +43 660 1111111", Phone.After(screen, "tap CopyButtonIcon"));
-            Assert.Contains("[map: 0 pins]", Phone.After(screen, "tap Lena Huber"));
+            Assert.Contains("[map: 1 pins: Lena Huber]", Phone.Between(screen, "tap Lena Huber", "tap PhoneButtonIcon"));
+            Assert.Contains("[map: 0 pins]", Phone.After(screen, "tap Mia Gruber"));
             Assert.Contains("[alert] Error: No mobile number", Phone.After(screen, "tap Tom Walker"));
             Assert.Contains("[alert] Error: No e-mail address", Phone.After(screen, "tap MailButtonIcon"));
             Assert.Contains("[phone] call +44 20 1234567", Phone.After(screen, "tap Tom Walker"));

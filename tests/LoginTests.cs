@@ -47,10 +47,12 @@ namespace BelleVex.Tests
 
             string resumed = Phone.Run(data, false);
             string offline = Phone.Run(data, true, "menu", "tap Log off", "ok", "type User anna", "type Password snow1", "tap Log in",
-                "menu", "tap Log off", "ok", "type User anna", "type Password other", "tap Log in");
+                "menu", "tap Customers", "back", "menu", "tap Log off", "ok", "type User anna", "type Password other", "tap Log in");
 
             Assert.Contains("== HomeView ==", resumed);
             Assert.Contains("== HomeView ==", Phone.After(offline, "type Password snow1"));
+            Assert.DoesNotContain("Your session has expired", offline);
+            Assert.Contains("Lena Huber", Phone.After(offline, "tap Customers"));
             Assert.Contains("Offline: only the last user can log in", Phone.After(offline, "type Password other"));
         }
 

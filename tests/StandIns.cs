@@ -137,24 +137,53 @@ namespace BelleVex.Tests
         public static string LoggedIn(string data, string user, string password, params string[] commands) =>
             Run(data, false, new[] { "type User " + user, "type Password " + password, "type Client demo", "tap Log in" }.Concat(commands).ToArray());
 
-        public static string Run(string data, bool offline, params string[] commands)
+        public static string Run(string data, bool offline, params string[] commands) => Run(data, offline, commands, null);
+
+        /// <summary>
+        /// Runs the commands; with an action, it runs once the device has done them and waits for
+        /// the next line, and the further commands follow. No binding may miss its property.
+        /// </summary>
+        public static string Run(string data, bool offline, string[] commands, Action then, params string[] further)
         {
             string device = Directory.GetFiles(Path.Combine(ApiStandIn.Root, "stubs", "Device", "bin"), "BelleVex.Device", SearchOption.AllDirectories).OrderByDescending(File.GetLastWriteTime).First();
-            var start = new ProcessStartInfo(device) { RedirectStandardInput = true, RedirectStandardOutput = true };
+            var start = new ProcessStartInfo(device) { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
             start.Environment["BELLEVEX_APPDATA"] = data;
             if (offline)
             {
                 start.Environment["BELLEVEX_OFFLINE"] = "1";
             }
             var process = Process.Start(start);
-            var output = process.StandardOutput.ReadToEndAsync();
-            foreach (string command in commands.Append("quit"))
+            var output = new StringBuilder();
+            string Shown() { lock (output) return output.ToString(); }
+            process.OutputDataReceived += (sender, line) => { if (line.Data != null) lock (output) output.Append(line.Data).Append('\n'); };
+            process.BeginOutputReadLine();
+            var errors = process.StandardError.ReadToEndAsync();
+            foreach (string command in commands)
+            {
+                process.StandardInput.WriteLine(command);
+            }
+            if (then != null)
+            {
+                // An empty line is answered with the device's commands once it reads it.
+                process.StandardInput.WriteLine();
+                var waited = Stopwatch.StartNew();
+                while (!Shown().Contains("[device] commands:") && waited.Elapsed < TimeSpan.FromMinutes(2))
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+                then();
+            }
+            foreach (string command in further.Append("quit"))
             {
                 process.StandardInput.WriteLine(command);
             }
             process.StandardInput.Close();
-            process.WaitForExit(120000);
-            return output.Result;
+            if (process.WaitForExit(120000))
+            {
+                process.WaitForExit();
+            }
+            Xunit.Assert.Empty(errors.Result.Split('\n').Where(x => x.Contains("property not found")));
+            return Shown();
         }
     }
 

@@ -43,5 +43,27 @@ namespace BelleVex.Tests
             Assert.DoesNotContain("New lift passes", list);
             Assert.Equal("Gelesen", (string)stored.Single(x => (string)x["Id"] == "N9")["Status"]);
         }
+
+        /// <summary>
+        /// What a sync fetched is no local change: a later change on the back end survives the
+        /// device's next syncs.
+        /// </summary>
+        [Fact]
+        public void ABackEndChangeAfterTheFetchSurvivesTheNextSyncs()
+        {
+            using var api = new ApiStandIn();
+            var http = api.As("anna", "snow1");
+            void Change(string message) => http.PutAsync("/teamnotifications/N2", new StringContent("{\"Message\":\"" + message + "\"}", Encoding.UTF8, "application/json")).Wait();
+            string data = Phone.NewData(api.Url);
+            Phone.LoggedIn(data, "anna", "snow1");
+            Change("Lift passes are at the desk.");
+            Phone.Run(data, false, "tap SyncIcon");
+            Change("Lift passes are at the office.");
+
+            string screen = Phone.Run(data, false, "tap SyncIcon", "tap SyncIcon", "menu", "tap Team notifications");
+
+            Assert.Equal("Lift passes are at the office.", (string)api.Stored("teamnotifications").Single(x => (string)x["Id"] == "N2")["Message"]);
+            Assert.Contains("Lift passes are at the office.", Phone.After(screen, "tap Team notifications"));
+        }
     }
 }

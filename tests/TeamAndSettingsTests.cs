@@ -32,6 +32,17 @@ namespace BelleVex.Tests
         }
 
         [Fact]
+        public void PullToRefreshBringsTheBackEndsChange()
+        {
+            using var api = new ApiStandIn();
+            string screen = Phone.Run(Phone.NewData(api.Url), false, new[] { "type User anna", "type Password snow1", "type Client demo", "tap Log in", "menu", "tap Team notifications" },
+                () => api.As("anna", "snow1").PutAsync("/teamnotifications/N2", new StringContent("{\"Message\":\"Lift passes are at the office.\"}", Encoding.UTF8, "application/json")).Wait(), "refresh");
+
+            Assert.DoesNotContain("Lift passes are at the office.", Phone.Between(screen, "tap Team notifications", "refresh"));
+            Assert.Contains("Lift passes are at the office.", Phone.After(screen, "refresh"));
+        }
+
+        [Fact]
         public void DocumentsAreDownloadedOnceAndShown()
         {
             string data = Phone.NewData(this.api.Url);

@@ -55,6 +55,7 @@ namespace BelleVex.Tests
             Assert.Contains("Hotel Alpenrose", details);
             Assert.Contains("09:45", details);
             Assert.Matches(@"\d / 2", details);
+            Assert.Contains($"{System.DateTime.Today:dd.MM.yyyy}\n-\n{System.DateTime.Today.AddDays(1):dd.MM.yyyy}", details);
             Assert.Contains("[phone] SMS to +43 660 1111111", Phone.After(screen, "tap SMSButtonIcon"));
             Assert.Contains("== UserRequestDetailsView ==", Phone.After(screen, "tap ExtendTimeButtonIcon"));
         }
@@ -65,12 +66,13 @@ namespace BelleVex.Tests
             using var api = new ApiStandIn();
             using var proxy = new FailingLevels(api.Url);
             string screen = Phone.Run(Phone.NewData(proxy.Url), false, "type User anna", "type Password snow1", "type Client demo", "tap Log in",
-                "tap Private bookings", "tap 1001", "tap Edit levels", "tap Parallel turns", "type rating 4", "tap Save", "back", "tap Edit levels", "tap Lift riding", "tap smileyhappy", "tap Save", "ok", "back");
+                "tap Private bookings", "tap 1001", "tap Edit levels", "tap Parallel turns", "type rating 4", "tap Save", "back", "tap Edit levels", "tap Lift riding", "tap smileysad", "tap Save", "ok", "back");
             proxy.Fail = false;
 
             Assert.Contains("| Parallel turns | [rating] 4", Phone.After(screen, "type rating 4"));
             Assert.Contains("1 / 2", Phone.After(screen, "tap Save").Substring(0, Phone.After(screen, "tap Save").IndexOf("> tap Lift riding")));
-            Assert.Contains("[alert] Error: Sync failed:", Phone.After(screen, "tap smileyhappy"));
+            Assert.Contains("[alert] Error: Sync failed:", Phone.After(screen, "tap smileysad"));
+            Assert.Contains("Lift riding | [image smileysad_48.png]", Phone.After(screen, "ok"));
             Assert.Contains("2 / 2", Phone.After(screen, "ok"));
             Assert.Contains("\"Rating\":4", proxy.Levels);
         }

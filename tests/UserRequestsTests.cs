@@ -57,7 +57,7 @@ namespace BelleVex.Tests
 
             string race = Phone.Between(screen, "tap Race slope", "tap AddCircleButtonIcon");
             Assert.Contains("Kids race", race);
-            Assert.True(race.IndexOf("Lena Huber | 1") < race.IndexOf("Tom Walker | 2"));
+            Assert.True(race.IndexOf("Lena Huber |  (00:52.31) | 1") < race.IndexOf("Tom Walker | 2"));
             Assert.Contains("Ski race late entry", Phone.After(screen, "tap AddCircleButtonIcon"));
             Assert.Contains("Ski race withdrawal", Phone.After(screen, "tap TrashButtonIcon#2"));
             var races = api.Stored("userrequests").Where(x => (double?)x["IsSkiRaceChange"] == 1).ToList();

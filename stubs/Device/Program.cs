@@ -40,6 +40,8 @@ namespace BelleVex.Device
             Xamarin.Forms.Device.SetIdiom(TargetIdiom.Phone);
             Xamarin.Forms.Device.Info = new PhoneInfo();
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
+            // Xamarin.Forms' warnings (such as a binding to a property its source lacks), one line each.
+            Log.Listeners.Add(new DelegateLogListener((category, message) => Console.Error.WriteLine($"[{category}] {message}")));
             MessagingCenter.Subscribe<Page, AlertArguments>(Loop, Page.AlertSignalName, (page, alert) => Ask(
                 $"[alert] {alert.Title}: {alert.Message} [{string.Join(" / ", new[] { alert.Accept, alert.Cancel }.Where(x => x != null))}]",
                 answer => alert.SetResult(alert.Accept != null && (string.Equals(answer, alert.Accept, StringComparison.OrdinalIgnoreCase) || new[] { "y", "yes", "ok" }.Contains(answer.ToLowerInvariant())))));
@@ -131,7 +133,7 @@ namespace BelleVex.Device
                     Tap("BurgerButtonIcon");
                     break;
                 case "refresh":
-                    var list = Screen.Items(Screen.CurrentPage).Select(x => x.Element).OfType<ListView>().FirstOrDefault(x => x.IsPullToRefreshEnabled);
+                    var list = Screen.Items(Screen.CurrentPage).Select(x => x.List).OfType<ListView>().FirstOrDefault(x => x.IsPullToRefreshEnabled);
                     if (list == null)
                         Console.WriteLine("[device] nothing to refresh");
                     else

@@ -220,7 +220,8 @@ namespace BelleVex.Device
                 case Telerik.XamarinForms.PdfViewer.RadPdfViewer pdf:
                     return null;
                 case Xamarin.Forms.Maps.Map map:
-                    return $"[map: {map.ItemsSource?.Cast<object>().Count() ?? 0} pins]";
+                    var pins = map.ItemsSource?.OfType<Xamarin.Forms.Maps.Pin>().Select(x => x.Label).ToList() ?? new List<string>();
+                    return $"[map: {pins.Count} pins{(pins.Count > 0 ? ": " + string.Join(", ", pins) : "")}]";
                 case Telerik.XamarinForms.Input.RadDatePicker radDate:
                     return $"[date] {radDate.Date:dd.MM.yyyy}";
                 case Telerik.XamarinForms.Input.RadShapeRating rating:
@@ -228,11 +229,10 @@ namespace BelleVex.Device
                 case Image image:
                     if (image.Source is UriImageSource uri)
                         return $"[image {uri.Uri}]";
-                    // A file the app downloaded shows with its size; an image that reacts to a tap is
-                    // named by its file.
+                    // A file the app downloaded shows with its size, any other image by its file.
                     if (image.Source is FileImageSource local && System.IO.File.Exists(local.File))
                         return $"[image {local.File} ({new System.IO.FileInfo(local.File).Length} bytes)]";
-                    return image.GestureRecognizers.Count > 0 && image.Source is FileImageSource file ? $"[image {file.File}]" : null;
+                    return image.Source is FileImageSource file ? $"[image {file.File}]" : null;
                 default:
                     return null;
             }

@@ -1,7 +1,7 @@
 // Stands in for Xamarin.Essentials, whose served package throws off a phone: the app's data
 // folder is a folder on this machine (BELLEVEX_APPDATA, else ~/.local/share/BelleVex), the
-// preferences a file in it, the geocoder finds no position, permissions are granted, and a mail
-// is written to the console.
+// preferences a file in it, the geocoder finds the towns of a small table, permissions are
+// granted, and a mail is written to the console.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -37,9 +37,19 @@ namespace Xamarin.Essentials
         public double Longitude { get; set; }
     }
 
+    /// <summary>
+    /// Finds the towns of a small table in an address; an address in no listed town has no location.
+    /// </summary>
     public static class Geocoding
     {
-        public static Task<IEnumerable<Location>> GetLocationsAsync(string address) => Task.FromResult(Enumerable.Empty<Location>());
+        private static readonly Dictionary<string, Location> Places = new Dictionary<string, Location>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["Innsbruck"] = new Location { Latitude = 47.2692, Longitude = 11.4041 },
+            ["London"] = new Location { Latitude = 51.5072, Longitude = -0.1276 },
+        };
+
+        public static Task<IEnumerable<Location>> GetLocationsAsync(string address) =>
+            Task.FromResult(Places.Where(x => address?.Split(',', ' ').Contains(x.Key, StringComparer.OrdinalIgnoreCase) == true).Select(x => x.Value));
     }
 }
 

@@ -53,8 +53,7 @@ namespace BelleVex.SA.ViewModels
                 _customer = value;
                 OnPropertyChanged("Customer");
                 // Every assignment starts a new geocode in the background, so reloading the
-                // customer on appearing geocodes again and can add a further pin for the same
-                // address.
+                // customer on appearing geocodes again and replaces the pin.
                 Task.Run(async () => await GetLocationAsync());
             }
         }
@@ -160,7 +159,7 @@ namespace BelleVex.SA.ViewModels
         }
 
         /// <summary>
-        /// Geocodes the address block and appends one pin for the first match. Any failure,
+        /// Geocodes the address block and shows one pin for the first match. Any failure,
         /// including no match or a null customer, is swallowed, leaving the map without a pin and
         /// MyPosition unchanged.
         /// </summary>
@@ -171,7 +170,7 @@ namespace BelleVex.SA.ViewModels
                 var locations = await Geocoding.GetLocationsAsync(Customer.AddressBlock);
                 Location location = locations?.FirstOrDefault();
                 MyPosition = new Position(location.Latitude, location.Longitude);
-                // PinCollection is never cleared here, so repeated calls accumulate pins.
+                PinCollection.Clear();
                 PinCollection.Add(
                     new Pin
                     {

@@ -41,7 +41,7 @@ namespace BelleVex.SA.ViewModels
         public bool IsRefreshing
         {
             get => _isRefreshing;
-            private set
+            set
             {
                 _isRefreshing = value;
                 OnPropertyChanged(nameof(IsRefreshing));

@@ -92,7 +92,7 @@ namespace BelleVex.SA.ViewModels
         public bool UrlPanelOpen
         {
             get => _urlPanelOpen;
-            private set
+            set
             {
                 _urlPanelOpen = value;
                 OnPropertyChanged("UrlPanelOpen");

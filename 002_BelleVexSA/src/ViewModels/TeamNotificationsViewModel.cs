@@ -39,7 +39,7 @@ namespace BelleVex.SA.ViewModels
         public bool IsRefreshing
         {
             get { return _isRefreshing; }
-            private set
+            set
             {
                 _isRefreshing = value;
                 OnPropertyChanged("IsRefreshing");

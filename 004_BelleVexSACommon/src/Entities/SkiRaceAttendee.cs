@@ -31,6 +31,11 @@ namespace BelleVex.SA.Common.Entities
 
         public string CustomerId { set; get; }
 
+        /// <summary>
+        /// The total time as the row shows it beside the name; empty when there is none.
+        /// </summary>
+        public string TotalTimeView => string.IsNullOrEmpty(TotalTime) ? string.Empty : $" ({TotalTime})";
+
         public override void UpdateEntity(BaseEntity other)
         {
             base.UpdateEntity(other);

@@ -51,8 +51,15 @@ namespace BelleVex.SA.Common.Entities
             {
                 Rating = value;
                 OnPropertyChanged(nameof(StrictRating));
+                OnPropertyChanged(nameof(SmileyFace));
             }
         }
+
+        /// <summary>
+        /// The face the list shows for a smiley rating: the sad one for 2, else the happy one.
+        /// </summary>
+        [NotMapped]
+        public string SmileyFace => StrictRating == 2 ? "smileysad_48.png" : "smileyhappy_48.png";
 
         [NotMapped]
         public bool IsStarRating => Enum.TryParse(Type, true, out RatingType type) && type == RatingType.Stars;

@@ -83,7 +83,6 @@ namespace BelleVex.SA.Services.Navigation
         {
             _settingsService.IsAuthenticated = false;
             _settingsService.Token = string.Empty;
-            _settingsService.Expiration = string.Empty;
             return NavigateToAsync<LoginViewModel>();
         }
 

@@ -345,7 +345,7 @@ namespace BelleVex.SA.Services.Sync
                     }
                     else
                     {
-                        await _valueListRepository.SaveItemsAsync(valueLists);
+                        await _valueListRepository.SaveItemsAsync(valueLists, true);
                     }
 
                     // The next cutoff comes from the server's SyncTime values, not the device
@@ -455,7 +455,7 @@ namespace BelleVex.SA.Services.Sync
                     }
                     else
                     {
-                        await _customerRepository.SaveItemsAsync(entities);
+                        await _customerRepository.SaveItemsAsync(entities, true);
                     }
 
                     // Example: if the fetched SyncTime values span 08:00 to 10:15, the next
@@ -560,7 +560,7 @@ namespace BelleVex.SA.Services.Sync
                     }
                     else
                     {
-                        await _staffRepository.SaveItemsAsync(entities);
+                        await _staffRepository.SaveItemsAsync(entities, true);
                     }
 
                     currentFetchChangesTime = entities.Max(x => x.SyncTime);
@@ -736,7 +736,7 @@ namespace BelleVex.SA.Services.Sync
                     }
                     else
                     {
-                        await _timeRecordingRepository.SaveItemsAsync(changedTimeRecordings);
+                        await _timeRecordingRepository.SaveItemsAsync(changedTimeRecordings, true);
                     }
 
                     currentFetchChangesTime = changedTimeRecordings.Max(x => x.SyncTime);
@@ -925,7 +925,7 @@ namespace BelleVex.SA.Services.Sync
                     }
                     else
                     {
-                        await _timeRecordingTicketItemRepository.SaveItemsAsync(changedTimeRecordingTicketItems);
+                        await _timeRecordingTicketItemRepository.SaveItemsAsync(changedTimeRecordingTicketItems, true);
                     }
 
                     currentFetchChangesTime = changedTimeRecordingTicketItems.Max(x => x.SyncTime);
@@ -1115,7 +1115,7 @@ namespace BelleVex.SA.Services.Sync
                     }
                     else
                     {
-                        await _timeRecordingTimeItemRepository.SaveItemsAsync(changedTimeRecordingTimeItems);
+                        await _timeRecordingTimeItemRepository.SaveItemsAsync(changedTimeRecordingTimeItems, true);
                     }
 
                     currentFetchChangesTime = changedTimeRecordingTimeItems.Max(x => x.SyncTime);
@@ -1247,7 +1247,7 @@ namespace BelleVex.SA.Services.Sync
                         {
                             doc.LatestLocalFile = false;
                         }
-                        await _externalDocumentRepository.SaveItemsAsync(entities);
+                        await _externalDocumentRepository.SaveItemsAsync(entities, true);
                     }
 
                     currentFetchChangesTime = entities.Max(x => x.SyncTime);
@@ -1427,24 +1427,24 @@ namespace BelleVex.SA.Services.Sync
                         // Child rows no longer sent by the server are not removed here.
                         foreach (var ticket in tickets)
                         {
-                            await _ticketRepository.SaveItemAsync(ticket);
+                            await _ticketRepository.SaveItemAsync(ticket, true);
 
                             if (ticket.Dates?.Count > 0)
                             {
                                 _loggingService.LogInfo($"Inserting {ticket.Dates.Count} Dates of Ticket {ticket.TicketId}");
-                                await _dateRepository.SaveItemsAsync(ticket.Dates);
+                                await _dateRepository.SaveItemsAsync(ticket.Dates, true);
                             }
 
                             if (ticket.Feedbacks?.Count > 0)
                             {
                                 _loggingService.LogInfo($"Inserting {ticket.Feedbacks.Count} TicketFeedbacks of Ticket {ticket.TicketId}");
-                                await _feedbackRepository.SaveItemsAsync(ticket.Feedbacks);
+                                await _feedbackRepository.SaveItemsAsync(ticket.Feedbacks, true);
                             }
 
                             if (ticket.Levels?.Count > 0)
                             {
                                 _loggingService.LogInfo($"Inserting {ticket.Levels.Count} TicketLevels of Ticket {ticket.TicketId}");
-                                await _levelRepository.SaveItemsAsync(ticket.Levels);
+                                await _levelRepository.SaveItemsAsync(ticket.Levels, true);
                             }
                         }
                     }
@@ -1573,7 +1573,7 @@ namespace BelleVex.SA.Services.Sync
                     }
                     else
                     {
-                        await _groupAssignmentRepository.SaveItemsAsync(groups);
+                        await _groupAssignmentRepository.SaveItemsAsync(groups, true);
                     }
                 }
 
@@ -1652,7 +1652,7 @@ namespace BelleVex.SA.Services.Sync
                     }
                     else
                     {
-                        await _dispositionRepository.SaveItemsAsync(dispositions);
+                        await _dispositionRepository.SaveItemsAsync(dispositions, true);
                     }
                 }
 
@@ -1775,7 +1775,7 @@ namespace BelleVex.SA.Services.Sync
                     }
                     else
                     {
-                        await _userRequestRepository.SaveItemsAsync(changedUserRequestItems);
+                        await _userRequestRepository.SaveItemsAsync(changedUserRequestItems, true);
                     }
 
                     currentFetchChangesTime = changedUserRequestItems.Max(x => x.SyncTime);
@@ -1945,7 +1945,7 @@ namespace BelleVex.SA.Services.Sync
                     }
                     else
                     {
-                        await _teamNotificationRepository.SaveItemsAsync(changedTeamNotificationItems);
+                        await _teamNotificationRepository.SaveItemsAsync(changedTeamNotificationItems, true);
                     }
 
                     currentFetchChangesTime = changedTeamNotificationItems.Max(x => x.SyncTime);
@@ -2070,7 +2070,7 @@ namespace BelleVex.SA.Services.Sync
                     }
                     else
                     {
-                        await _skiRaceRepository.SaveItemsAsync(skiRaces);
+                        await _skiRaceRepository.SaveItemsAsync(skiRaces, true);
                     }
 
                     currentFetchChangesTime = skiRaces.Max(x => x.SyncTime);
@@ -2172,7 +2172,7 @@ namespace BelleVex.SA.Services.Sync
                     }
                     else
                     {
-                        await _skiRaceAttendeeRepository.SaveItemsAsync(skiRaces);
+                        await _skiRaceAttendeeRepository.SaveItemsAsync(skiRaces, true);
                     }
 
                     currentFetchChangesTime = skiRaces.Max(x => x.SyncTime);
