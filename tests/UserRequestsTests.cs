@@ -57,6 +57,7 @@ namespace BelleVex.Tests
 
             string race = Phone.Between(screen, "tap Race slope", "tap AddCircleButtonIcon");
             Assert.Contains("Kids race", race);
+            Assert.Contains("Lena Huber |  (00:52.31) | 1", race);
             Assert.True(race.IndexOf("Lena Huber |  (00:52.31) | 1") < race.IndexOf("Tom Walker | 2"));
             Assert.Contains("Ski race late entry", Phone.After(screen, "tap AddCircleButtonIcon"));
             Assert.Contains("Ski race withdrawal", Phone.After(screen, "tap TrashButtonIcon#2"));
