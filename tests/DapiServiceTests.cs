@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using BelleVex.ODBC;
@@ -20,6 +21,8 @@ namespace BelleVex.Tests
         [Fact]
         public async Task InsertsFindsUpdatesAndDeletesRecords()
         {
+            // The Data API's dates read the same whatever the culture's calendar.
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
             var dapi = this.fileMaker.Service();
             string key = "UR-" + Guid.NewGuid();
             string user = "U-" + Guid.NewGuid().ToString("N");

@@ -52,6 +52,7 @@ namespace BelleVex.Tests
             Assert.Equal("12:30:00", (string)fieldData["Ende"]);
             Assert.Equal("Arbeit", (string)fieldData["Typ"]);
             Assert.Equal("T1", (string)fieldData["UUID"]);
+            Assert.Equal("say \"hi\" \\ bye", (string)JObject.Parse(this.mapper.ComposeFieldset(new UserRequest { UUID = "R1", Notes = "say \"hi\" \\ bye" }, DbOperationTypes.Insert))["fieldData"]["Anmerkungen"]);
             Assert.Equal("FILE||abc", (string)JObject.Parse(this.mapper.ComposeFieldset(new Document { UUID = "D1", File = "FILE||abc" }, DbOperationTypes.Insert))["fieldData"]["Datei"]);
         }
     }

@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AutoMapper;
+using BelleVex.SA.Common;
 using BelleVex.SA.Common.Dtos;
 using BelleVex.SA.Common.Entities;
+using BelleVex.SA.Common.Enums;
 using BelleVex.SA.Common.Mapping;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace BelleVex.Tests
@@ -64,6 +67,36 @@ namespace BelleVex.Tests
             Assert.True(ticket.GermanLevels[1].IsStarRating && ticket.GermanLevels[0].IsSmileyRating);
             Assert.Equal(3, ticket.GermanLevels[1].StrictRating);
             Assert.True(mapper.Map<TicketDto>(ticket).IsPrivate);
+        }
+
+        [Fact]
+        public void EntitiesTakeTheServersValidityAndReadAnEmptySkiRaceChangeAsARemoval()
+        {
+            var item = new TimeRecordingTicketItem { UUID = "TI1", TicketValidFrom = new DateTime(2026, 12, 1), TicketValidUntil = new DateTime(2026, 12, 5) };
+
+            item.UpdateEntity(new TimeRecordingTicketItem { UUID = "TI1", TicketValidFrom = new DateTime(2026, 12, 10), TicketValidUntil = new DateTime(2026, 12, 20) });
+
+            Assert.Equal((new DateTime(2026, 12, 10), new DateTime(2026, 12, 20)), (item.TicketValidFrom.Value, item.TicketValidUntil.Value));
+            Assert.Equal(UserRequestType.SkiRaceRemove, new UserRequest { IsSkiRaceChange = 1 }.ListType);
+            Assert.Equal(UserRequestType.SkiRaceAdd, new UserRequest { IsSkiRaceChange = 1, SkiRaceChangeType = "nachmeldung" }.ListType);
+        }
+
+        [Fact]
+        public void TimeSpansOfADayOrMoreAndNegativeOnesSurviveJson()
+        {
+            foreach (var span in new TimeSpan?[] { new TimeSpan(8, 30, 0), new TimeSpan(1, 1, 0, 0), TimeSpan.FromHours(-1) })
+            {
+                string json = JsonConvert.SerializeObject(new Timed { Span = span });
+
+                Assert.Equal(span, JsonConvert.DeserializeObject<Timed>(json).Span);
+            }
+            Assert.Equal("{\"Span\":\"08:30:00.0000\"}", JsonConvert.SerializeObject(new Timed { Span = new TimeSpan(8, 30, 0) }));
+        }
+
+        private class Timed
+        {
+            [JsonConverter(typeof(TimeSpanConverter))]
+            public TimeSpan? Span { get; set; }
         }
     }
 }

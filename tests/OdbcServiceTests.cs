@@ -78,6 +78,9 @@ namespace BelleVex.Tests
 
             Assert.Equal("STAWertelisten", table.Name);
             Assert.Equal(new object[] { key, "12:30" }, table.Records.Single().AsData);
+            // Numeric columns that the driver reports as decimal or integer are numbers too.
+            FMTable counted = await odbc.GetEntities("SELECT COUNT(*), CAST(1.5 AS numeric) FROM \"STAWertelisten\"");
+            Assert.All(counted.Records.Single().Values, x => Assert.Equal(FMFieldType.Number, x.Field.DataType));
             await Assert.ThrowsAnyAsync<Exception>(() => odbc.GetEntities("SELECT * FROM \"Missing\""));
         }
 

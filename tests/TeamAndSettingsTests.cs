@@ -48,9 +48,9 @@ namespace BelleVex.Tests
             string data = Phone.NewData(this.api.Url);
             string screen = Phone.LoggedIn(data, "anna", "snow1", "menu", "tap Documents", "tap Safety rules", "back", "tap Slope map");
 
-            Assert.Contains("PDF: " + Path.Combine(data, "Download", "rules.pdf") + " (", Phone.After(screen, "tap Safety rules"));
-            Assert.Contains("[image " + Path.Combine(data, "Download", "map.png") + " (", Phone.After(screen, "tap Slope map"));
-            Assert.True(File.Exists(Path.Combine(data, "Download", "rules.pdf")));
+            Assert.Contains("PDF: " + Path.Combine(data, "Download", "E1_rules.pdf") + " (", Phone.After(screen, "tap Safety rules"));
+            Assert.Contains("[image " + Path.Combine(data, "Download", "E2_map.png") + " (", Phone.After(screen, "tap Slope map"));
+            Assert.True(File.Exists(Path.Combine(data, "Download", "E1_rules.pdf")));
         }
 
         [Fact]

@@ -81,6 +81,10 @@ namespace BelleVex.ODBC
                     returnValue = FMFieldType.Text;
                     break;
                 case "system.double":
+                case "system.decimal":
+                case "system.int16":
+                case "system.int32":
+                case "system.int64":
                     returnValue = FMFieldType.Number;
                     break;
                 case "system.datetime":

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using Newtonsoft.Json;
 
 namespace BelleVex.ODBC
 {
@@ -308,7 +309,7 @@ namespace BelleVex.ODBC
                                         }
                                         else
                                         {
-                                            if (DateTime.TryParseExact(value.Value.ToString(), "MM/dd/yyyy", null, System.Globalization.DateTimeStyles.None, out DateTime date))
+                                            if (DateTime.TryParseExact(value.Value.ToString(), "MM/dd/yyyy", CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime date))
                                             {
                                                 mapping.Property.SetValue(entity, date);
                                             }
@@ -325,7 +326,7 @@ namespace BelleVex.ODBC
                                         }
                                         else
                                         {
-                                            if (DateTime.TryParseExact(value.Value.ToString(), "HH:mm:ss", null, System.Globalization.DateTimeStyles.None, out DateTime time))
+                                            if (DateTime.TryParseExact(value.Value.ToString(), "HH:mm:ss", CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime time))
                                             {
                                                 mapping.Property.SetValue(entity, time.TimeOfDay);
                                             }
@@ -342,7 +343,7 @@ namespace BelleVex.ODBC
                                         }
                                         else
                                         {
-                                            if (DateTime.TryParseExact(value.Value.ToString(), "MM/dd/yyyy HH:mm:ss", null, System.Globalization.DateTimeStyles.None, out DateTime time))
+                                            if (DateTime.TryParseExact(value.Value.ToString(), "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime time))
                                             {
                                                 mapping.Property.SetValue(entity, time);
                                             }
@@ -387,7 +388,7 @@ namespace BelleVex.ODBC
 
         public string GetTextValue(string value, bool forDapi = false)
         {
-            return !forDapi ? $"'{value?.Replace("'", "''")}'" : $"\"{value}\"";
+            return !forDapi ? $"'{value?.Replace("'", "''")}'" : JsonConvert.ToString(value);
         }
 
         public string GetNumberValue(string value)

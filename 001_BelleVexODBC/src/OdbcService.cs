@@ -48,7 +48,15 @@ namespace BelleVex.ODBC
         /// </summary>
         public async Task Warmup()
         {
-            _ = await EnsureConnection();
+            await _semaphore.WaitAsync();
+            try
+            {
+                _ = await EnsureConnection();
+            }
+            finally
+            {
+                _ = _semaphore.Release();
+            }
         }
 
         /// <summary>
@@ -77,12 +85,11 @@ namespace BelleVex.ODBC
                 await _semaphore.WaitAsync();
                 OdbcConnection conn = await EnsureConnection();
                 OdbcCommand command;
-                DbDataReader reader;
                 using (command = conn.CreateCommand())
                 {
                     command.CommandText = query;
                     // KeyInfo makes the schema carry the base table of each column.
-                    reader = await command.ExecuteReaderAsync(CommandBehavior.KeyInfo);
+                    using DbDataReader reader = await command.ExecuteReaderAsync(CommandBehavior.KeyInfo);
                     // Values are copied by index up to this count, which assumes the schema has
                     // one row per result column.
                     int resultCount = reader.FieldCount;
@@ -148,7 +155,7 @@ namespace BelleVex.ODBC
                 {
                     command.CommandText = query;
                     _logger?.LogDebug($"Executing query '{query}' for client {Client}.");
-                    OdbcDataReader reader = command.ExecuteReader();
+                    using OdbcDataReader reader = command.ExecuteReader();
                     int resultCount = reader.FieldCount;
                     DataTable fieldTableSchema = reader.GetSchemaTable();
                     foreach (DataRow fieldRow in fieldTableSchema.Rows)
@@ -208,7 +215,7 @@ namespace BelleVex.ODBC
                 using (OdbcCommand command = conn.CreateCommand())
                 {
                     command.CommandText = query;
-                    OdbcDataReader reader = command.ExecuteReader();
+                    using OdbcDataReader reader = command.ExecuteReader();
                     int resultCount = reader.FieldCount;
                     DataTable fieldTableSchema = reader.GetSchemaTable();
                     foreach (DataRow fieldRow in fieldTableSchema.Rows)

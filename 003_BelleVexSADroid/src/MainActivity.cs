@@ -67,6 +67,15 @@ namespace BelleVex.SA.Droid
             LoadApplication(new App());
         }
 
+        protected override void OnDestroy()
+        {
+            // The handlers registered in OnCreate are static events, which would keep this
+            // activity alive and report each error once more for every recreated activity.
+            AppDomain.CurrentDomain.UnhandledException -= CurrentDomain_UnhandledException;
+            System.Threading.Tasks.TaskScheduler.UnobservedTaskException -= TaskScheduler_UnobservedTaskException;
+            base.OnDestroy();
+        }
+
         private void TaskScheduler_UnobservedTaskException(object sender, System.Threading.Tasks.UnobservedTaskExceptionEventArgs e)
         {
             Crashes.TrackError(e.Exception);
@@ -142,8 +151,8 @@ namespace BelleVex.SA.Droid
                         return false;
                     });
 
-                    intent.Extras.Remove(MSG_BODY);
-                    intent.Extras.Remove(MSG_TITLE);
+                    intent.RemoveExtra(MSG_BODY);
+                    intent.RemoveExtra(MSG_TITLE);
 
                     // Clears all of this app's notifications from the tray once the message has
                     // been taken in-app.

@@ -215,8 +215,9 @@ namespace BelleVex.SA.ViewModels
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _loggingService.LogError(ex);
             }
         }
 

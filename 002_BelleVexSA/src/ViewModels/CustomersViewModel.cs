@@ -305,11 +305,16 @@ namespace BelleVex.SA.ViewModels
 
         /// <summary>
         /// A refresh drives the pull-to-refresh spinner, and an appearing load drives IsBusy. A
-        /// call arriving while a load is running skips the work, but its finally block still resets
-        /// both flags and _loadingData.
+        /// call arriving while a load is running returns at once.
         /// </summary>
         private async Task LoadData(bool refresh)
         {
+            // A load already running keeps its guard and indicators: this call does nothing.
+            if (_loadingData)
+            {
+                return;
+            }
+
             if (refresh)
             {
                 IsRefreshing = true;

@@ -90,9 +90,14 @@ namespace BelleVex.SA.ViewModels
         {
             if (Document != null && !string.IsNullOrEmpty(Document.UUID))
             {
-                // Reloads the stored record on each appearance; the setter then runs again, but
-                // reuses the cached file when LatestLocalFile is set and the file exists.
-                Document = await _externalDocumentRepository.GetItemAsync(Document.UUID);
+                // Reloads the stored record on each appearance; the setter then runs again, off the
+                // calling thread as it downloads synchronously, but reuses the cached file when
+                // LatestLocalFile is set and the file exists.
+                var document = await _externalDocumentRepository.GetItemAsync(Document.UUID);
+                await Task.Run(() =>
+                {
+                    Document = document;
+                });
             }
         }
 
@@ -146,9 +151,9 @@ namespace BelleVex.SA.ViewModels
                     !string.IsNullOrEmpty(Document.DocumentUrl) &&
                     Document.DocumentUrl.Contains("/"))
                 {
-                    // The cache file name is the last path segment of the URL, so two documents
-                    // whose URLs end the same way share one local file.
-                    string localFile = Path.Combine(DependencyService.Get<IInfoService>().GetDownloadPath(), Document.DocumentUrl.Split('/').Last());
+                    // The cache file name is the document's key and the last path segment of the
+                    // URL, so two documents whose URLs end the same way keep their own files.
+                    string localFile = Path.Combine(DependencyService.Get<IInfoService>().GetDownloadPath(), Document.UUID + "_" + Document.DocumentUrl.Split('/').Last());
 
                     // Downloads again when the record is not marked current or the cached file is
                     // gone.

@@ -102,6 +102,12 @@ namespace BelleVex.SA.ViewModels
         private bool _loadingData = false;
         private async Task LoadData(bool refresh)
         {
+            // A load already running keeps its guard and indicators: this call does nothing.
+            if (_loadingData)
+            {
+                return;
+            }
+
             if (refresh)
             {
                 IsRefreshing = true;
@@ -113,9 +119,6 @@ namespace BelleVex.SA.ViewModels
 
             try
             {
-                // A second load started while one runs does nothing, but its finally block still
-                // clears the busy flags and _loadingData while the first load may still be
-                // running.
                 if (_loadingData == false)
                 {
                     _loadingData = true;

@@ -88,6 +88,12 @@ namespace BelleVex.SA.ViewModels
 
         private async Task LoadData(bool refresh)
         {
+            // A load already running keeps its guard and indicators: this call does nothing.
+            if (_loadingData)
+            {
+                return;
+            }
+
             if (refresh)
             {
                 IsRefreshing = true;
@@ -99,8 +105,6 @@ namespace BelleVex.SA.ViewModels
 
             try
             {
-                // Skips the load if one is already running; the finally block still resets the
-                // flags.
                 if (_loadingData == false)
                 {
                     _loadingData = true;

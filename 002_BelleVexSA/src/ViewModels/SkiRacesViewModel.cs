@@ -150,6 +150,12 @@ namespace BelleVex.SA.ViewModels
         /// </summary>
         private async Task LoadData(bool refresh)
         {
+            // A load already running keeps its guard and indicators: this call does nothing.
+            if (_loadingData)
+            {
+                return;
+            }
+
             if (refresh)
             {
                 IsRefreshing = true;
@@ -161,8 +167,6 @@ namespace BelleVex.SA.ViewModels
 
             try
             {
-                // A load already in progress makes this call a no-op, yet the finally still clears
-                // both indicators and the flag.
                 if (_loadingData == false)
                 {
                     _loadingData = true;

@@ -319,6 +319,10 @@ namespace BelleVex.SA.ViewModels
         /// </summary>
         private async Task LoadData(bool refresh)
         {
+            // A load already running keeps its guard and indicators: this call does nothing.
+            if (_loadingData)
+                return;
+
             if (refresh)
                 IsRefreshing = true;
             else
@@ -326,8 +330,6 @@ namespace BelleVex.SA.ViewModels
 
             try
             {
-                // A load already in progress makes a second call return without fetching, but the
-                // finally block still clears the flags and indicators for both.
                 if (!_loadingData)
                 {
                     _loadingData = true;

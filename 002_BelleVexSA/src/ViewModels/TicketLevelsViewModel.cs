@@ -204,8 +204,8 @@ namespace BelleVex.SA.ViewModels
                 // When no level is selected, a commit does nothing.
                 if (SelectedLevel != null)
                 {
-                    // The rating is copied from the edit copy before it is cleared below; the
-                    // order matters, since EditLevel is null afterwards.
+                    // The rating is copied from the edit copy, which is cleared only once the
+                    // change is saved and sent, so a failed commit can be done again.
                     SelectedLevel.StrictRating = EditLevel.StrictRating;
                     // This state text is what the details page counts as a finished level.
                     SelectedLevel.State = "Abgeschlossen";
@@ -214,7 +214,6 @@ namespace BelleVex.SA.ViewModels
                     {
                         SelectedLevel.CompletionDate = DateTime.Now;
                     }
-                    EditLevel = null;
                     // The level is saved locally before it is sent, so the rating stays on the
                     // device even when posting fails.
                     await _ticketLevelRepository.SaveItemAsync(SelectedLevel, false);

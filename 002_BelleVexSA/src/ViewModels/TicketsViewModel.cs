@@ -213,6 +213,12 @@ namespace BelleVex.SA.ViewModels
         /// </summary>
         private async Task LoadData(bool refresh)
         {
+            // A load already running keeps its guard and indicators: this call does nothing.
+            if (_loadingData)
+            {
+                return;
+            }
+
             if (refresh)
             {
                 IsRefreshing = true;
@@ -284,20 +290,6 @@ namespace BelleVex.SA.ViewModels
                 items = await _ticketRepository.GetItemsByConditionAsync(
                     x => (x.IsPrivate > 0 || x.IsGroup > 0) && x.DeletedAt == null, true
                 );
-
-                if (items?.Count > 0)
-                {
-                    // A ticket is kept only if at least one of its dates covers the shown day and
-                    // is assigned to the current user. The instructor id is compared without
-                    // regard to case, and dates with an open start or end never match.
-                    items = items.Where(
-                        x => x.Dates.Any(d =>
-                            d.Start != null && d.End != null &&
-                            d.Start.Value.Date <= CurrentDate && d.End.Value.Date >= CurrentDate &&
-                            d.InstructorId != null && d.InstructorId.Equals(CurrentUserId, StringComparison.OrdinalIgnoreCase)
-                        )
-                    ).ToList();
-                }
             }
             catch (ConnectionException cex)
             {
@@ -313,6 +305,21 @@ namespace BelleVex.SA.ViewModels
 
             try
             {
+                // Tickets read after a failed connection are filtered the same way.
+                if (items?.Count > 0)
+                {
+                    // A ticket is kept only if at least one of its dates covers the shown day and
+                    // is assigned to the current user. The instructor id is compared without
+                    // regard to case, and dates with an open start or end never match.
+                    items = items.Where(
+                        x => x.Dates.Any(d =>
+                            d.Start != null && d.End != null &&
+                            d.Start.Value.Date <= CurrentDate && d.End.Value.Date >= CurrentDate &&
+                            d.InstructorId != null && d.InstructorId.Equals(CurrentUserId, StringComparison.OrdinalIgnoreCase)
+                        )
+                    ).ToList();
+                }
+
                 // Setting the time and date for a day the list have to be displayed for
                 // Used for sorting and then displaying the list
                 if (items?.Count > 0)
@@ -379,24 +386,6 @@ namespace BelleVex.SA.ViewModels
                     }
 
                     items = await _groupAssignmentRepository.GetItemsAsync();
-                    if (items != null && items.Count > 0)
-                    {
-                        // Only assignments dated on the shown day are kept. Assignments without a
-                        // date are dropped.
-                        items = items.Where(x => x.Date.HasValue && (x.Date.Value.Date == CurrentDate))?.ToList();
-                    }
-
-                    if (items != null && items.Count > 0)
-                    {
-                        foreach (var item in items.OrderBy(x => x.TimeStart))
-                        {
-                            // An assignment whose UUID is already in the list is not added again.
-                            if (!GroupAssignments.Any(x => x.UUID == item.UUID))
-                            {
-                                GroupAssignments.Add(item);
-                            }
-                        }
-                    }
                 }
                 catch (ConnectionException cex)
                 {
@@ -406,6 +395,26 @@ namespace BelleVex.SA.ViewModels
                 catch (Exception ex)
                 {
                     _loggingService.LogError(ex, true);
+                }
+
+                // Assignments read after a failed connection are shown the same way.
+                if (items != null && items.Count > 0)
+                {
+                    // Only assignments dated on the shown day are kept. Assignments without a
+                    // date are dropped.
+                    items = items.Where(x => x.Date.HasValue && (x.Date.Value.Date == CurrentDate))?.ToList();
+                }
+
+                if (items != null && items.Count > 0)
+                {
+                    foreach (var item in items.OrderBy(x => x.TimeStart))
+                    {
+                        // An assignment whose UUID is already in the list is not added again.
+                        if (!GroupAssignments.Any(x => x.UUID == item.UUID))
+                        {
+                            GroupAssignments.Add(item);
+                        }
+                    }
                 }
             }
         }

@@ -256,7 +256,6 @@ namespace BelleVex.SA.ViewModels
             set
             {
                 _currentTimeRecording = value;
-                UpdateCurrentDay().Wait();
                 OnPropertyChanged(nameof(CurrentTimeRecording));
                 OnPropertyChanged(nameof(AllowCreateTime));
                 OnPropertyChanged(nameof(AllowDeleteTime));
@@ -685,7 +684,6 @@ namespace BelleVex.SA.ViewModels
         {
             DateTime newDate = next ? CurrentDate.AddDays(1) : CurrentDate.AddDays(-1);
             await EnsureCurrentDate(newDate, false);
-            UpdateCurrentDay().Wait();
         }
         private async Task EnsureCurrentDate(DateTime date, bool createIfNotAvailable = false)
         {
@@ -701,6 +699,9 @@ namespace BelleVex.SA.ViewModels
                 await _timeRecordingRepository.SaveItemAsync(CurrentTimeRecording, false);
                 TimeRecordings.Add(CurrentTimeRecording);
             }
+
+            // The items of the day are loaded once the recording is chosen.
+            await UpdateCurrentDay();
         }
         private async Task TicketScanned(object parameter)
         {
@@ -1124,7 +1125,10 @@ namespace BelleVex.SA.ViewModels
                     {
                         foreach (var item in restaurants)
                         {
-                            AllMealRestaurants.Add(item.MealRestaurant);
+                            if (!AllMealRestaurants.Contains(item.MealRestaurant))
+                            {
+                                AllMealRestaurants.Add(item.MealRestaurant);
+                            }
                         }
                     }
                 }
@@ -1137,7 +1141,10 @@ namespace BelleVex.SA.ViewModels
                     {
                         foreach (var item in mealtimes)
                         {
-                            AllMealTimes.Add(item.MealTime);
+                            if (!AllMealTimes.Contains(item.MealTime))
+                            {
+                                AllMealTimes.Add(item.MealTime);
+                            }
                         }
                     }
                 }

@@ -70,6 +70,7 @@ namespace BelleVex.SA.ViewModels
             {
                 _allowEdit = value;
                 OnPropertyChanged(nameof(AllowEdit));
+                OnPropertyChanged(nameof(AllowEditCustomerName));
             }
         }
 

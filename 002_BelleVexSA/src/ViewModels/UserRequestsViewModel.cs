@@ -274,11 +274,16 @@ namespace BelleVex.SA.ViewModels
 
         /// <summary>
         /// Shows the pull-to-refresh spinner when refresh is true, otherwise the busy indicator.
-        /// _loadingData makes a second call a no-op while one is running, but the finally block
-        /// still clears both indicators and the flag.
+        /// _loadingData makes a second call a no-op while one is running.
         /// </summary>
         private async Task LoadData(bool refresh)
         {
+            // A load already running keeps its guard and indicators: this call does nothing.
+            if (_loadingData)
+            {
+                return;
+            }
+
             if (refresh)
             {
                 IsRefreshing = true;

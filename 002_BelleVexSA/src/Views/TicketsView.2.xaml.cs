@@ -165,10 +165,11 @@ namespace BelleVex.SA.Views
             {
                 Style = (Style)FindResource("ListBusyIndicatorStyle")
             };
-            Grid.SetRowSpan(busyIndicator, 5);
+            // Beside the lists' grid, which is hidden while busy.
+            Grid.SetRow(busyIndicator, 2);
             busyIndicator.SetBinding(ActivityIndicator.IsRunningProperty, new Binding("IsBusy"));
             busyIndicator.SetBinding(IsVisibleProperty, new Binding("IsBusy"));
-            contentGrid.Children.Add(busyIndicator);
+            mainGrid.Children.Add(busyIndicator);
 
             var separatorBorder = new RadBorder
             {

@@ -121,7 +121,11 @@ namespace BelleVex.SA.Views
             {
                 control.PropertyChanged -= EndDateControl_PropertyChanged;
                 control.Value = date;
-                control.PropertyChanged += EndDateControl_PropertyChanged;
+                // Only the end-date control runs the end-date handler.
+                if (control == endDateControl)
+                {
+                    control.PropertyChanged += EndDateControl_PropertyChanged;
+                }
             }
         }
     }

@@ -79,9 +79,7 @@ namespace BelleVex.SA.Common.Entities
         }
 
         /// <summary>
-        /// Copies values only when the other entity is also a ticket. TicketValidFrom and
-        /// TicketValidUntil are not copied here, although PropertiesUpdated raises change events
-        /// for them.
+        /// Copies values only when the other entity is also a ticket.
         /// </summary>
         public override void UpdateEntity(BaseEntity other)
         {
@@ -97,6 +95,8 @@ namespace BelleVex.SA.Common.Entities
                 TicketMissing = ticket.TicketMissing;
                 TicketType = ticket.TicketType;
                 Notes = ticket.Notes;
+                TicketValidFrom = ticket.TicketValidFrom;
+                TicketValidUntil = ticket.TicketValidUntil;
             }
         }
 

@@ -112,9 +112,8 @@ namespace BelleVex.SA.Common.Entities
                     return UserRequestType.CustomerData;
                 if (IsSkiRaceChange == 1)
                 {
-                    // A null SkiRaceChangeType on a ski race request throws here. Any other value
-                    // that is not the add constant counts as a removal.
-                    if (SkiRaceChangeType.Equals(SKIRACEADD, StringComparison.OrdinalIgnoreCase))
+                    // Any value that is not the add constant, null included, counts as a removal.
+                    if (string.Equals(SkiRaceChangeType, SKIRACEADD, StringComparison.OrdinalIgnoreCase))
                         return UserRequestType.SkiRaceAdd;
                     else
                         return UserRequestType.SkiRaceRemove;

@@ -55,7 +55,7 @@ namespace BelleVex.SA.Services.Store
                 // The SQLite native provider has to be set up before the first connection is
                 // opened.
                 SQLitePCL.Batteries_V2.Init();
-                Database.MigrateAsync();
+                Database.Migrate();
                 _initialized = true;
             }
         }

@@ -1334,20 +1334,6 @@ namespace BelleVex.SA.Services.Sync
                 
                 string baseUrl = await EnsureBaseUrl(client);
 
-                // clearData empties all four ticket-related tables before anything is pushed or
-                // fetched.
-                if (clearData)
-                {
-                    _loggingService.LogInfo("Clearing existing Tickets");
-
-                    await _ticketRepository.TruncateAsync();
-                    await _dateRepository.TruncateAsync();
-                    await _feedbackRepository.TruncateAsync();
-                    await _levelRepository.TruncateAsync();
-                }
-
-                // TicketsSynced is read after the optional clear. A cleared table with
-                // TicketsSynced still true therefore takes the upsert path below.
                 var initialSync = !_settingsService.TicketsSynced;
 
                 // Push PTL change
@@ -1371,6 +1357,18 @@ namespace BelleVex.SA.Services.Sync
                             await PostTicketLevelChange(level.TicketId, level);
                         }
                     }
+                }
+
+                // clearData empties all four ticket-related tables once the changed levels are
+                // pushed, before anything is fetched.
+                if (clearData)
+                {
+                    _loggingService.LogInfo("Clearing existing Tickets");
+
+                    await _ticketRepository.TruncateAsync();
+                    await _dateRepository.TruncateAsync();
+                    await _feedbackRepository.TruncateAsync();
+                    await _levelRepository.TruncateAsync();
                 }
 
                 // Fetch changes
