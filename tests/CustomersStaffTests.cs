@@ -27,6 +27,17 @@ namespace BelleVex.Tests
         }
 
         [Fact]
+        public void RefreshesWhileALoadRunsDoNotListTheCustomersTwice()
+        {
+            using var proxy = new BackEndProxy(this.api.Url) { SlowPath = "/customers" };
+            string screen = Phone.Run(Phone.NewData(proxy.Url), false, new[] { "type User anna", "type Password snow1", "type Client demo", "tap Log in", "menu", "tap Customers", "refresh", "refresh", "refresh" },
+                () => System.Threading.Thread.Sleep(5000));
+
+            string last = screen.Substring(screen.LastIndexOf("== CustomersView =="));
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(last, "Lena Huber"));
+        }
+
+        [Fact]
         public void CustomerDetailsCallTextMailAndCopyOrSayWhatIsMissing()
         {
             string screen = Phone.LoggedIn(Phone.NewData(this.api.Url), "anna", "snow1", "menu", "tap Customers", "tap Lena Huber", "tap PhoneButtonIcon", "tap SMSButtonIcon", "tap CopyButtonIcon", "ok",

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
@@ -184,6 +185,67 @@ namespace BelleVex.Tests
             }
             Xunit.Assert.Empty(errors.Result.Split('\n').Where(x => x.Contains("property not found")));
             return Shown();
+        }
+    }
+
+    /// <summary>
+    /// Passes every call on to the back end but answers 500 to a level rating after the first
+    /// while Fail is set, and holds calls whose path starts with SlowPath for a second and a half.
+    /// </summary>
+    public sealed class BackEndProxy : IDisposable
+    {
+        private static int proxies;
+        private readonly HttpListener listener = new HttpListener();
+        private readonly HttpClient http = new HttpClient();
+        private int ratings;
+
+        public BackEndProxy(string target)
+        {
+            int port = 20000 + Environment.ProcessId % 2000 * 10 + System.Threading.Interlocked.Increment(ref proxies);
+            this.Url = $"http://127.0.0.1:{port}";
+            this.listener.Prefixes.Add(this.Url + "/");
+            this.listener.Start();
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                while (this.listener.IsListening)
+                {
+                    var context = this.listener.GetContext();
+                    var request = new HttpRequestMessage(new HttpMethod(context.Request.HttpMethod), target + context.Request.RawUrl);
+                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                    if (body.Length > 0)
+                        request.Content = new StringContent(body, Encoding.UTF8, "application/json");
+                    if (context.Request.Headers["Authorization"] != null)
+                        request.Headers.TryAddWithoutValidation("Authorization", context.Request.Headers["Authorization"]);
+                    if (context.Request.RawUrl.EndsWith("/levels/UpdateTicketLevel") && this.ratings++ > 0 && this.Fail)
+                    {
+                        context.Response.StatusCode = 500;
+                        context.Response.Close();
+                        continue;
+                    }
+                    if (this.SlowPath != null && context.Request.RawUrl.StartsWith(this.SlowPath))
+                        System.Threading.Thread.Sleep(1500);
+                    var response = this.http.Send(request);
+                    if (context.Request.RawUrl.EndsWith("/levels/UpdateTicketLevel"))
+                        this.Levels += body;
+                    context.Response.StatusCode = (int)response.StatusCode;
+                    byte[] answer = response.Content.ReadAsByteArrayAsync().Result;
+                    context.Response.OutputStream.Write(answer, 0, answer.Length);
+                    context.Response.Close();
+                }
+            });
+        }
+
+        public string Url { get; }
+
+        public bool Fail { get; set; } = true;
+
+        public string SlowPath { get; set; }
+
+        public string Levels { get; private set; } = string.Empty;
+
+        public void Dispose()
+        {
+            this.listener.Stop();
         }
     }
 

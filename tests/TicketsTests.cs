@@ -1,6 +1,3 @@
-using System.IO;
-using System.Net;
-using System.Threading.Tasks;
 using Xunit;
 
 namespace BelleVex.Tests
@@ -64,10 +61,12 @@ namespace BelleVex.Tests
         public void RatingsAreSavedAndSentAndKeptWhenTheServerFails()
         {
             using var api = new ApiStandIn();
-            using var proxy = new FailingLevels(api.Url);
-            string screen = Phone.Run(Phone.NewData(proxy.Url), false, "type User anna", "type Password snow1", "type Client demo", "tap Log in",
-                "tap Private bookings", "tap 1001", "tap Edit levels", "tap Parallel turns", "type rating 4", "tap Save", "back", "tap Edit levels", "tap Lift riding", "tap smileysad", "tap Save", "ok", "back");
-            proxy.Fail = false;
+            using var proxy = new BackEndProxy(api.Url);
+            // The rating that failed is sent with the next refresh of the list, before the ticket
+            // tables are cleared.
+            string screen = Phone.Run(Phone.NewData(proxy.Url), false, new[] { "type User anna", "type Password snow1", "type Client demo", "tap Log in",
+                "tap Private bookings", "tap 1001", "tap Edit levels", "tap Parallel turns", "type rating 4", "tap Save", "back", "tap Edit levels", "tap Lift riding", "tap smileysad", "tap Save", "ok", "back" },
+                () => proxy.Fail = false, "back", "refresh");
 
             Assert.Contains("| Parallel turns | [rating] 4", Phone.After(screen, "type rating 4"));
             Assert.Contains("1 / 2", Phone.After(screen, "tap Save").Substring(0, Phone.After(screen, "tap Save").IndexOf("> tap Lift riding")));
@@ -75,61 +74,7 @@ namespace BelleVex.Tests
             Assert.Contains("Lift riding | [image smileysad_48.png]", Phone.After(screen, "ok"));
             Assert.Contains("2 / 2", Phone.After(screen, "ok"));
             Assert.Contains("\"Rating\":4", proxy.Levels);
-        }
-
-        /// <summary>
-        /// Passes every call on to the back end but answers 500 to a level rating after the first.
-        /// </summary>
-        private sealed class FailingLevels : System.IDisposable
-        {
-            private readonly HttpListener listener = new HttpListener();
-            private readonly System.Net.Http.HttpClient http = new System.Net.Http.HttpClient();
-            private int ratings;
-
-            public FailingLevels(string target)
-            {
-                int port = 20000 + System.Environment.ProcessId % 20000;
-                this.Url = $"http://127.0.0.1:{port}";
-                this.listener.Prefixes.Add(this.Url + "/");
-                this.listener.Start();
-                Task.Run(() =>
-                {
-                    while (this.listener.IsListening)
-                    {
-                        var context = this.listener.GetContext();
-                        var request = new System.Net.Http.HttpRequestMessage(new System.Net.Http.HttpMethod(context.Request.HttpMethod), target + context.Request.RawUrl);
-                        string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                        if (body.Length > 0)
-                            request.Content = new System.Net.Http.StringContent(body, System.Text.Encoding.UTF8, "application/json");
-                        if (context.Request.Headers["Authorization"] != null)
-                            request.Headers.TryAddWithoutValidation("Authorization", context.Request.Headers["Authorization"]);
-                        if (context.Request.RawUrl.EndsWith("/levels/UpdateTicketLevel") && this.ratings++ > 0 && this.Fail)
-                        {
-                            context.Response.StatusCode = 500;
-                            context.Response.Close();
-                            continue;
-                        }
-                        var response = this.http.Send(request);
-                        if (context.Request.RawUrl.EndsWith("/levels/UpdateTicketLevel"))
-                            this.Levels += body;
-                        context.Response.StatusCode = (int)response.StatusCode;
-                        byte[] answer = response.Content.ReadAsByteArrayAsync().Result;
-                        context.Response.OutputStream.Write(answer, 0, answer.Length);
-                        context.Response.Close();
-                    }
-                });
-            }
-
-            public string Url { get; }
-
-            public bool Fail { get; set; } = true;
-
-            public string Levels { get; private set; } = string.Empty;
-
-            public void Dispose()
-            {
-                this.listener.Stop();
-            }
+            Assert.Contains("\"LevelId\":\"L2\"", proxy.Levels);
         }
     }
 }

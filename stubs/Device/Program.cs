@@ -133,7 +133,10 @@ namespace BelleVex.Device
                     Tap("BurgerButtonIcon");
                     break;
                 case "refresh":
-                    var list = Screen.Items(Screen.CurrentPage).Select(x => x.List).OfType<ListView>().FirstOrDefault(x => x.IsPullToRefreshEnabled);
+                    // The list the visible rows belong to, else a visible list that shows no rows.
+                    ListView Empty(Element e) => e is ListView l ? (l.IsVisible && l.IsPullToRefreshEnabled ? l : null)
+                        : e is VisualElement v && !v.IsVisible ? null : ((IElementController)e).LogicalChildren.Select(Empty).FirstOrDefault(x => x != null);
+                    var list = Screen.Items(Screen.CurrentPage).Select(x => x.List).OfType<ListView>().FirstOrDefault(x => x.IsPullToRefreshEnabled) ?? Empty(Screen.CurrentPage);
                     if (list == null)
                         Console.WriteLine("[device] nothing to refresh");
                     else

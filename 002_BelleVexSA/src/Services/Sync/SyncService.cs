@@ -1345,7 +1345,9 @@ namespace BelleVex.SA.Services.Sync
                     // Only levels get pushed for tickets. Each change goes through
                     // PostTicketLevelChange, which does not take the semaphore. This matters
                     // because the semaphore is held here.
-                    var changedLevels = await _levelRepository.GetItemsByConditionAsync(e => e.Client.ToLower() == client && e.RemotelyChanged == true);
+                    // Levels come inside their tickets, whose DTO carries no client, so a level
+                    // has none unless it was made here.
+                    var changedLevels = await _levelRepository.GetItemsByConditionAsync(e => (e.Client == null || e.Client.ToLower() == client) && e.RemotelyChanged == true);
                     if (changedLevels?.Count > 0)
                     {
                         _loggingService.LogInfo($"Got {changedLevels.Count} locally changed TicketLevels");
