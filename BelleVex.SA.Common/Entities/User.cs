@@ -183,7 +183,6 @@ namespace BelleVex.SA.Common.Entities
                 Gdpr3ConfirmedAt = user.Gdpr3ConfirmedAt;
                 Gdpr4ConfirmedAt = user.Gdpr4ConfirmedAt;
                 Gdpr5ConfirmedAt = user.Gdpr5ConfirmedAt;
-                Username = user.Username;
             }
         }
     }

@@ -9,13 +9,13 @@ namespace BelleVex.SA.Common.Mapping
     /// AutoMapper profile pairing the stored Activity record with ActivityDto in both directions,
     /// so other layers never handle the record type directly.
     /// </summary>
-    public class ActitivityMapping : AutoMapperProfile
+    public class ActivityMapping : AutoMapperProfile
     {
         /// <summary>
         /// The two maps list the same members. A field added to one direction but not the other
         /// only travels one way, because ForAllOtherMembers ignores it.
         /// </summary>
-        public ActitivityMapping() //配置构造函数，用来创建关系映射
+        public ActivityMapping()
         {
             // The DTO's Id is taken from UUID, not from the record's own key. Any destination
             // member not listed here is left at its default.
