@@ -13,7 +13,7 @@ namespace BelleVex.ODBC
         public FMFieldType DataType { get; set; }
         public bool AllowNull { get; set; }
 
-        public static FMField Create(string name, string dataTypeName, int columnOdrinal)
+        public static FMField Create(string name, string dataTypeName, int columnOrdinal)
         {
             FMField returnValue = null;
 
@@ -22,7 +22,7 @@ namespace BelleVex.ODBC
                 returnValue = new FMField
                 {
                     Name = name,
-                    Index = columnOdrinal,
+                    Index = columnOrdinal,
                     Precision = -1,
                     ProviderType = -1,
                     DataType = GetType(dataTypeName),

@@ -19,11 +19,14 @@ namespace BelleVex.ODBC
             get
             {
                 object retVal;
-                if (this.Field.DataType == FMFieldType.Container) {
+                if (this.Field.DataType == FMFieldType.Container)
+                {
                     retVal = FieldValue.ToString() + "{{" + ExportedContainerId + "}}";
-} else {
-    retVal = FieldValue;
-}
+                }
+                else
+                {
+                    retVal = FieldValue;
+                }
                 return retVal;
             }
         }

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Data.Odbc;
-using System.Data.SqlTypes;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
-using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using Newtonsoft.Json;
 
@@ -43,12 +40,12 @@ namespace BelleVex.ODBC
             return returnValue;
         }
 
-        public string ComposeSelectSingleQuery<T>(object pk, List<string> propertiesToInclud = null)
+        public string ComposeSelectSingleQuery<T>(object pk, List<string> propertiesToInclude = null)
         {
             var type = typeof(T);
             var pkDetail = GetTablePrimaryKey(type);
 
-            var query = ComposeSelectQuery<T>(propertiesToInclud) + " " + GetPrimaryKeyWhereClause(type, pkDetail.FieldName, pkDetail.FieldType, pk) + " FETCH FIRST ROW ONLY";
+            var query = ComposeSelectQuery<T>(propertiesToInclude) + " " + GetPrimaryKeyWhereClause(type, pkDetail.FieldName, pkDetail.FieldType, pk) + " FETCH FIRST ROW ONLY";
 
             return query;
         }
@@ -58,7 +55,7 @@ namespace BelleVex.ODBC
             var type = typeof(T);
             var tableName = GetTableName(type);
             var pkDetail = GetTablePrimaryKey(type);
-            var query = "DELETE FROM \"" + tableName + "\" " + GetPrimaryKeyWhereClause(type, pkDetail.FieldName, pkDetail.FieldType, pk); ;
+            var query = "DELETE FROM \"" + tableName + "\" " + GetPrimaryKeyWhereClause(type, pkDetail.FieldName, pkDetail.FieldType, pk);
             return query;
         }
 
@@ -529,10 +526,8 @@ namespace BelleVex.ODBC
                     }
                     break;
                 case FMFieldType.Date:
-                    if (value is DateTime)
+                    if (value is DateTime date)
                     {
-                        var date = (DateTime)value;
-
                         returnValue = GetDateValue(date);
                     }
                     break;
@@ -543,19 +538,15 @@ namespace BelleVex.ODBC
                     returnValue = GetTextValue(value?.ToString());
                     break;
                 case FMFieldType.Time:
-                    if (value is TimeSpan)
+                    if (value is TimeSpan time)
                     {
-                        var time = (TimeSpan)value;
-
                         returnValue = GetTimeValue(time);
                     }
                     break;
                 case FMFieldType.Timestamp:
-                    if (value is DateTime)
+                    if (value is DateTime timestamp)
                     {
-                        var date = (DateTime)value;
-
-                        returnValue = GetTimestampValue(date);
+                        returnValue = GetTimestampValue(timestamp);
                     }
                     break;
             }
@@ -573,10 +564,8 @@ namespace BelleVex.ODBC
                     returnValue = GetTextValue(value?.ToString(), true);
                     break;
                 case FMFieldType.Date:
-                    if (value is DateTime)
+                    if (value is DateTime date)
                     {
-                        var date = (DateTime)value;
-
                         returnValue = GetDateValue(date, true);
                     }
                     break;
@@ -587,19 +576,15 @@ namespace BelleVex.ODBC
                     returnValue = GetTextValue(value?.ToString(), true);
                     break;
                 case FMFieldType.Time:
-                    if (value is TimeSpan)
+                    if (value is TimeSpan time)
                     {
-                        var time = (TimeSpan)value;
-
                         returnValue = GetTimeValue(time, true);
                     }
                     break;
                 case FMFieldType.Timestamp:
-                    if (value is DateTime)
+                    if (value is DateTime timestamp)
                     {
-                        var date = (DateTime)value;
-
-                        returnValue = GetTimestampValue(date, true);
+                        returnValue = GetTimestampValue(timestamp, true);
                     }
                     break;
             }

@@ -464,8 +464,7 @@ public class DapiService
         {
             // A null media type falls back to application/json, and a null encoding to UTF-8, in
             // GetContentByteArray.
-            MediaTypeHeaderValue c = new(mediaType == null ? DefaultMediaType : mediaType);
-            this.Headers.ContentType = c;
+            this.Headers.ContentType = new MediaTypeHeaderValue(mediaType ?? DefaultMediaType);
         }
 
         private static byte[] GetContentByteArray(string content, Encoding encoding)

@@ -84,8 +84,7 @@ namespace BelleVex.ODBC
                 // itself throws.
                 await _semaphore.WaitAsync();
                 OdbcConnection conn = await EnsureConnection();
-                OdbcCommand command;
-                using (command = conn.CreateCommand())
+                using (OdbcCommand command = conn.CreateCommand())
                 {
                     command.CommandText = query;
                     // KeyInfo makes the schema carry the base table of each column.
@@ -391,7 +390,7 @@ namespace BelleVex.ODBC
             {
                 if (_connection != null)
                 {
-                    _logger?.LogWarning($"Connection is beeing closed as state is {_connection.State.ToString()}");
+                    _logger?.LogWarning($"Connection is beeing closed as state is {_connection.State}");
                     CloseConnection();
                     // Pauses half a second after closing before reopening.
                     await Task.Delay(500);

@@ -13,11 +13,11 @@ namespace BelleVex.ODBC
         private readonly System.Net.Http.IHttpClientFactory _httpClientFactory;
         private ConcurrentDictionary<string, DapiService> _servicePool = new ConcurrentDictionary<string, DapiService>();
 
-        public DapiServiceRepository(System.Net.Http.IHttpClientFactory httpClientFactory, ILogger<DapiServiceRepository> logger, ILogger<DapiService> odbcLogger)
+        public DapiServiceRepository(System.Net.Http.IHttpClientFactory httpClientFactory, ILogger<DapiServiceRepository> logger, ILogger<DapiService> dapiLogger)
         {
             _httpClientFactory = httpClientFactory;
             _logger = logger;
-            _dapiLogger = odbcLogger;
+            _dapiLogger = dapiLogger;
         }
 
         public DapiService GetForClient(string clientName)
