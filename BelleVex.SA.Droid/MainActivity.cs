@@ -54,7 +54,7 @@ namespace BelleVex.SA.Droid
             // Forces the light theme whatever the system's dark mode setting.
             AppCompatDelegate.DefaultNightMode = AppCompatDelegate.ModeNightNo;
             //Forms things
-            Acr.UserDialogs.UserDialogs.Init(() => { return this; });
+            Acr.UserDialogs.UserDialogs.Init(() => this);
             // Forms must be initialized before the ZXing, Maps and image renderers and before
             // LoadApplication.
             Xamarin.Forms.Forms.Init(this, savedInstanceState);
