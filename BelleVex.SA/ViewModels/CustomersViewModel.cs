@@ -357,15 +357,14 @@ namespace BelleVex.SA.ViewModels
 
             try
             {
-                var res = await _syncService.SyncCustomersAsync();
+                await _syncService.SyncCustomersAsync();
             }
             catch (ConnectionException ex)
             {
                 _loggingService.LogInfo(ex.Message, true);
 
                 //  We are loading cached results if any
-                var cacheCustomers = await _customerRepository.GetItemsAsync();
-                customers = cacheCustomers;
+                customers = await _customerRepository.GetItemsAsync();
             }
             catch (Exception ex)
             {

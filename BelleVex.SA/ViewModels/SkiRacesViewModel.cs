@@ -234,8 +234,7 @@ namespace BelleVex.SA.ViewModels
             {
                 // The local store is always the source of the displayed list, whether or not a
                 // sync ran or succeeded.
-                var skiRaces1 = await _skiRaceRepository.GetItemsAsync();
-                skiRaces = skiRaces1;
+                skiRaces = await _skiRaceRepository.GetItemsAsync();
             }
             catch (Exception exception)
             {

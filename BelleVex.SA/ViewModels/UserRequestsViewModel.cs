@@ -350,8 +350,7 @@ namespace BelleVex.SA.ViewModels
 
             try
             {
-                var data = await _userRequestRepository.GetItemsAsync();
-                userRequests = data;
+                userRequests = await _userRequestRepository.GetItemsAsync();
             }
             catch (Exception ex)
             {

@@ -8,7 +8,7 @@ namespace BelleVex.SA.Views
 	public partial class TicketsView : ContentPage
 	{
 
-		private ListViewTemplateCell LoadTicketTemplate ()
+		private ListViewTemplateCell LoadGroupAssignmentTemplate ()
 		{
 			var border = new Frame { Style = FindStyle ("ListItemBorderStyle") };
 

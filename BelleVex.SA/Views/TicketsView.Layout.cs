@@ -20,7 +20,7 @@ namespace BelleVex.SA.Views
     {
         private TicketsView TicketsPage;
         private RadListView radListViewTickets;
-        private RadListView radListViewTimes;
+        private RadListView radListViewGroupAssignments;
         private RadListView radListViewGroupTickets;
 
         /// <summary>
@@ -188,32 +188,32 @@ namespace BelleVex.SA.Views
             Grid.SetRow(groupTicketsLabel, 3);
             contentGrid.Children.Add(groupTicketsLabel);
 
-            radListViewTimes = new RadListView
+            radListViewGroupAssignments = new RadListView
             {
                 Style = (Style)FindResource("ListStyle")
             };
-            Grid.SetRow(radListViewTimes, 4);
-            radListViewTimes.SetBinding(IsVisibleProperty, new Binding("ShowGroupList"));
-            radListViewTimes.SetBinding(RadListView.IsPullToRefreshActiveProperty, new Binding("IsRefreshing"));
-            radListViewTimes.SetBinding(RadListView.ItemsSourceProperty, new Binding("GroupAssignments"));
+            Grid.SetRow(radListViewGroupAssignments, 4);
+            radListViewGroupAssignments.SetBinding(IsVisibleProperty, new Binding("ShowGroupList"));
+            radListViewGroupAssignments.SetBinding(RadListView.IsPullToRefreshActiveProperty, new Binding("IsRefreshing"));
+            radListViewGroupAssignments.SetBinding(RadListView.ItemsSourceProperty, new Binding("GroupAssignments"));
 
-            var timesRefreshBehavior = new EventToCommandBehavior();
-            timesRefreshBehavior.SetValue(EventToCommandBehavior.EventNameProperty, "RefreshRequested");
-            timesRefreshBehavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding("RefreshCommand"));
-            timesRefreshBehavior.SetValue(EventToCommandBehavior.CommandParameterProperty, radListViewTimes);
-            radListViewTimes.Behaviors.Add(timesRefreshBehavior);
+            var groupAssignmentsRefreshBehavior = new EventToCommandBehavior();
+            groupAssignmentsRefreshBehavior.SetValue(EventToCommandBehavior.EventNameProperty, "RefreshRequested");
+            groupAssignmentsRefreshBehavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding("RefreshCommand"));
+            groupAssignmentsRefreshBehavior.SetValue(EventToCommandBehavior.CommandParameterProperty, radListViewGroupAssignments);
+            radListViewGroupAssignments.Behaviors.Add(groupAssignmentsRefreshBehavior);
 
             var assignmentTemplate = new DataTemplate();
             var assignmentTemplateLoader = new GroupAssignmentTemplate
             {
-                parentValues = new object[] { assignmentTemplate, radListViewTimes, contentGrid, mainGrid, this },
+                parentValues = new object[] { assignmentTemplate, radListViewGroupAssignments, contentGrid, mainGrid, this },
                 root = this
             };
             ((IDataTemplate)assignmentTemplate).LoadTemplate = assignmentTemplateLoader.LoadDataTemplate;
-            radListViewTimes.ItemTemplate = assignmentTemplate;
-            radListViewTimes.LayoutDefinition = new ListViewLinearLayout { ItemLength = 60 };
-            radListViewTimes.ItemStyle = new ListViewItemStyle { BorderLocation = Location.None };
-            contentGrid.Children.Add(radListViewTimes);
+            radListViewGroupAssignments.ItemTemplate = assignmentTemplate;
+            radListViewGroupAssignments.LayoutDefinition = new ListViewLinearLayout { ItemLength = 60 };
+            radListViewGroupAssignments.ItemStyle = new ListViewItemStyle { BorderLocation = Location.None };
+            contentGrid.Children.Add(radListViewGroupAssignments);
 
             radListViewGroupTickets = new RadListView
             {

@@ -150,14 +150,14 @@ namespace BelleVex.SA.Views
         }
 
         /// <summary>
-        /// Loads the row of a group assignment, built by LoadTicketTemplate.
+        /// Loads the row of a group assignment, built by LoadGroupAssignmentTemplate.
         /// </summary>
         private sealed class GroupAssignmentTemplate
         {
             internal object[] parentValues;
             internal TicketsView root;
 
-            internal object LoadDataTemplate() => root.LoadTicketTemplate();
+            internal object LoadDataTemplate() => root.LoadGroupAssignmentTemplate();
         }
     }
 }

@@ -1,7 +1,5 @@
 using BelleVex.SA.ViewModels;
 using BelleVex.SA.ViewModels.Base;
-using Microsoft.AppCenter.Crashes;
-using Microsoft.EntityFrameworkCore.Metadata.Internal;
 using Telerik.XamarinForms.DataControls.ListView;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -35,21 +33,21 @@ namespace BelleVex.SA.Views
                 var contentGrid = new Grid();
                 // Columns are the sync bar, the type label taking all remaining width, then start,
                 // end and delete sized to content.
-                contentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
-                contentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
-                contentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
-                contentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
-                contentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
+                contentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                contentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+                contentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                contentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                contentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
 
                 var syncStateBoxView = new BoxView();
                 syncStateBoxView.SetValue(Grid.ColumnProperty, 0);
                 // Values are top-left, top-right, bottom-left, bottom-right, so only the left
                 // corners are rounded.
-                syncStateBoxView.SetValue(BoxView.CornerRadiusProperty, new CornerRadiusTypeConverter().ConvertFromInvariantString("6,0,6,0"));
+                syncStateBoxView.SetValue(BoxView.CornerRadiusProperty, new CornerRadius(6, 0, 6, 0));
                 // The colour comes from the app-wide converter resource, which must exist when a
                 // row is built.
                 syncStateBoxView.SetBinding(BoxView.BackgroundColorProperty, new Binding("SyncState") { Converter = (IValueConverter)GetResource("SyncStatusColorConverter") });
-                syncStateBoxView.SetValue(BoxView.WidthRequestProperty, (double)10);
+                syncStateBoxView.SetValue(BoxView.WidthRequestProperty, 10d);
 
                 contentGrid.Children.Add(syncStateBoxView);
 

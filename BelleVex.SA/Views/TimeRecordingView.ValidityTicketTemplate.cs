@@ -9,7 +9,7 @@ namespace BelleVex.SA.Views
         /// Builds in code the row cell for the ticket list: a bordered frame holding a five-column
         /// grid of sync marker, type icon, edit button, ticket number and validity period.
         /// </summary>
-        private ListViewTemplateCell LoadViewCellDataTemplate()
+        private ListViewTemplateCell LoadValidityTicketTemplate()
         {
             var template = new ListViewTemplateCell();
             // Gives the cell its own name scope so elements inside each row resolve names

@@ -26,7 +26,7 @@ namespace BelleVex.SA.Views
                 InitializeComponent();
                 Resources["DefaultTicketTemplate"] = new DataTemplate(LoadDefaultTicketTemplate);
                 Resources["NotesTicketTemplate"] = new DataTemplate(LoadNotesTicketTemplate);
-                Resources["ValidityTicketTemplate"] = new DataTemplate(LoadViewCellDataTemplate);
+                Resources["ValidityTicketTemplate"] = new DataTemplate(LoadValidityTicketTemplate);
                 radListViewTickets.ItemTemplate = (DataTemplate)Resources["DefaultTicketTemplate"];
                 radListViewTimes.ItemTemplate = LoadTimeItemTemplate();
 

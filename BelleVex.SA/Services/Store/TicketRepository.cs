@@ -102,7 +102,6 @@ namespace BelleVex.SA.Services.Store
         /// </summary>
         private async Task AddChildren(Ticket ticket)
         {
-            var t = await _dateRepository.GetItemsByConditionAsync(x => x.TicketId == ticket.UUID);
             ticket.Dates = await _dateRepository.GetItemsByConditionAsync(x => x.TicketId == ticket.UUID);
             ticket.Levels = await _ticketLevelRepository.GetItemsByConditionAsync(x => x.TicketId == ticket.UUID);
             ticket.Feedbacks = await _ticketFeedbackRepository.GetItemsByConditionAsync(x => x.TicketId == ticket.UUID);
