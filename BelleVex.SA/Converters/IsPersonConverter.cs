@@ -13,9 +13,9 @@ namespace BelleVex.SA.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Only a boxed int is tested. Null or a long, for example, falls through to true.
-            if (value is int)
+            if (value is int number)
             {
-                return (int)value == 0 ? false : true;
+                return number != 0;
             }
             return true;
         }

@@ -13,9 +13,8 @@ namespace BelleVex.SA.Converters
         {
             // Used for unranked, fractional, over-3 and non-double values.
             Color resultColor = Color.FromHex("C4D8ED");
-            if (value is double)
+            if (value is double rank)
             {
-                double rank = (double)value;
                 if(rank > 0)
                 {
                     // Matches exact double values only, so 1.5 keeps the default colour. A boxed

@@ -12,9 +12,8 @@ namespace BelleVex.SA.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             bool result = false;
-            if (value is double)
+            if (value is double rank)
             {
-                double rank = (double)value;
                 // Fractions pass this check, so 2.5 is visible but keeps the default colour in
                 // RankColorConverter.
                 if (rank > 0 && rank < 4)

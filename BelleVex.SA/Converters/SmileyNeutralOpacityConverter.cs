@@ -14,9 +14,8 @@ namespace BelleVex.SA.Converters
         {
             double result = 0.3;
             // Only a boxed double is tested. Anything else stays at 0.3.
-            if (value is double)
+            if (value is double index)
             {
-                double index = (double)value;
                 result = index == 2 || index == 1 ? 1 : 0.3;
             }
             return result;

@@ -13,9 +13,8 @@ namespace BelleVex.SA.Converters
         {
             double result = 0.3;
             // Only a boxed double is tested. An int 2 stays dimmed.
-            if (value is double)
+            if (value is double index)
             {
-                double index = (double)value;
                 result = index == 2 ? 1 : 0.3;
             }
             return result;
