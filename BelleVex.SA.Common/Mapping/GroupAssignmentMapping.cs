@@ -25,7 +25,7 @@ namespace BelleVex.SA.Common.Mapping
                 .ForMember(e => e.Date, opt => opt.MapFrom(src => src.Date))
                 .ForMember(e => e.Description, opt => opt.MapFrom(src => src.Description))
                 .ForMember(e => e.InstructorId, opt => opt.MapFrom(src => src.InstructorId))
-                .ForMember(e => e.IsRoughDispo, opt => opt.MapFrom(src => src.IsRoughDispo == 1 ? true : false))
+                .ForMember(e => e.IsRoughDispo, opt => opt.MapFrom(src => src.IsRoughDispo == 1))
                 .ForMember(e => e.ItemGroupId, opt => opt.MapFrom(src => src.ItemGroupId))
                 .ForMember(e => e.MaxPersons, opt => opt.MapFrom(src => src.MaxPersons))
                 .ForMember(e => e.MeetingPoint, opt => opt.MapFrom(src => src.MeetingPoint))

@@ -21,7 +21,7 @@ namespace BelleVex.SA.Common.Mapping
                 .ForMember(e => e.DeletedAt, opt => opt.MapFrom(src => src.DeletedAt))
                 .ForMember(e => e.UpdatedAt, opt => opt.MapFrom(src => src.UpdatedAt))
                 .ForMember(e =>  e.TicketNumber, opt => opt.MapFrom(src => src.TicketNumber.HasValue ? src.TicketNumber.ToString() : ""))
-                .ForMember(e =>  e.IsApproved, opt => opt.MapFrom(src => src.IsApproved == 1 ? true : false))
+                .ForMember(e =>  e.IsApproved, opt => opt.MapFrom(src => src.IsApproved == 1))
                 .ForMember(e =>  e.State, opt => opt.MapFrom(src => src.State))
                 .ForMember(e =>  e.CustomerName, opt => opt.MapFrom(src => src.CustomerName))
                 .ForMember(e =>  e.TimeRecordingId, opt => opt.MapFrom(src => src.TimeRecordingId))
