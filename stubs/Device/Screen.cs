@@ -220,7 +220,19 @@ namespace BelleVex.Device
                 case Telerik.XamarinForms.PdfViewer.RadPdfViewer pdf:
                     return null;
                 case Xamarin.Forms.Maps.Map map:
-                    var pins = map.ItemsSource?.OfType<Xamarin.Forms.Maps.Pin>().Select(x => x.Label).ToList() ?? new List<string>();
+                    // The app sets the pins from a worker thread; a read that a change interrupts
+                    // is made again.
+                    List<string> pins = null;
+                    while (pins == null)
+                    {
+                        try
+                        {
+                            pins = map.ItemsSource?.OfType<Xamarin.Forms.Maps.Pin>().Select(x => x.Label).ToList() ?? new List<string>();
+                        }
+                        catch (InvalidOperationException)
+                        {
+                        }
+                    }
                     return $"[map: {pins.Count} pins{(pins.Count > 0 ? ": " + string.Join(", ", pins) : "")}]";
                 case Telerik.XamarinForms.Input.RadDatePicker radDate:
                     return $"[date] {radDate.Date:dd.MM.yyyy}";
